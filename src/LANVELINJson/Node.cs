@@ -1,5 +1,5 @@
 using System;
-using LANVELIN.Collections;
+using LANVELIN;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -119,6 +119,7 @@ namespace LANVELIN.Json
                     int n = 0;
                     foreach (var pair in _map)
                     {
+                        if (dropNulls && pair.Value.IsNull) continue;
                         if (n++ > 0)
                             builder.Append(',');
                         builder.Append("\"" + pair.Key + "\":");
@@ -159,6 +160,7 @@ namespace LANVELIN.Json
                     int n = 0;
                     foreach (var pair in kids)
                     {
+                        if ((options & JsonOptions.DropNulls) != 0 && pair.Value.IsNull) continue;
                         if (n++ > 0)
                             builder.Append(",\r\n");
                         builder.Append(new string(' ', (level + 1) * tabSize) + "\"" + pair.Key + "\": ");

@@ -135,7 +135,7 @@ namespace LANVELIN
                 if(_map.ContainsKey(key))
                 {
                     _map.Remove(key);
-                    _order.Remove(key);
+                    _order.RemoveAll(k => _map.Comparer.Equals(k, key));
                 }
 
                 _map.Add(key, value);
@@ -160,7 +160,7 @@ namespace LANVELIN
         {
             if (key != null)
             {
-                _order.Remove(key);
+                _order.RemoveAll(k => _map.Comparer.Equals(k, key));
                 return _map.Remove(key);
             }
 

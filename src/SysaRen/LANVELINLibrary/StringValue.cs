@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Drawing;
 
-using C1.C1Report;
 
 
 namespace LANVELIN
