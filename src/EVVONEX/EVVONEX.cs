@@ -611,7 +611,7 @@ namespace LANVELIN.Unicode.EVVONEX
                     if (footers.Length > 0)
 					{
                         x = 0;
-						foreach (var item in new ObjectArray<ReportTableFooter>(footers, FM, VM))
+						foreach (ReportTableFooter item in new ObjectArray<ReportTableFooter>(footers, FM, VM))
 						{
 							mainTable.Cells[rowLoc, x].Text = item.Text;
 							x++;
@@ -1644,7 +1644,7 @@ namespace LANVELIN.Unicode.EVVONEX
             Unit Y1 = new Unit(y1 + topMargin, document.DefaultUnit);
 
             Unit X2 = new Unit(x2 + document.PageLayout.PageSettings.LeftMargin.Value, document.DefaultUnit);
-            Unit Y2 = new Unit(y2 + bottomMargin, document.DefaultUnit);
+            Unit Y2 = new Unit(y2 + topMargin, document.DefaultUnit);
 
             RenderLine renderLine = new RenderLine(X1, Y1, X2, Y2, lineStyle);
 
@@ -1667,8 +1667,8 @@ namespace LANVELIN.Unicode.EVVONEX
             int returnValue;
 
             StringArray array = new StringArray((string)paramArray[0], FM);
-            topMargin = array[1].ToDouble(0.5);
-            bottomMargin = array[3].ToDouble(0.5);
+            this.topMargin = array[1].ToDouble(0.5);
+            this.bottomMargin = array[3].ToDouble(0.5);
 
             Unit leftMargin = new Unit(array[0].ToDouble(0.5), document.DefaultUnit);
             Unit topMargin = new Unit(this.topMargin - headerHeight, document.DefaultUnit);
@@ -2303,7 +2303,7 @@ namespace LANVELIN.Unicode.EVVONEX
 			list.Append(document.Style.FontStrikeout ? '1' : '0');
 			list.Append(FM);
 
-			list.Append(document.Style.TextColor.ToArgb() & 0X00FFFFFF);
+			list.Append(ColorToRGB(document.Style.TextColor));
 			list.Append(FM);
 
 			list.Append(document.Style.TextAlignVert == AlignVertEnum.Bottom ? '1' : '0');
@@ -2605,9 +2605,9 @@ namespace LANVELIN.Unicode.EVVONEX
 				StringArray array = new StringArray((string)param, FM);
 				int command = array[0].ToInt(-1);
 				int row1 = array[1].ToInt(-1);
-				int col1 = array[2].ToInt(-1);
+				int col1 = array[2].ToInt(0) - 1;
 				int row2 = array[3].ToInt(row1);
-				int col2 = array[4].ToInt(col1);
+				int col2 = array[4].ToInt(col1 + 1) - 1;
 
                 if (row1 > row2)
                 {
