@@ -158,7 +158,7 @@ namespace C1.C1Preview
 				string measured = string.IsNullOrEmpty(text) ? " " : text.EndsWith("\n") ? text + " " : text;
 				SizeF size;
 				lock (Graphics) size = Graphics.MeasureString(measured, style.Font, new SizeF(Math.Min(width, 1000f) * 96f, 96000f), format);
-				return new SizeF(size.Width / 96f, size.Height / 96f);
+				return new SizeF((size.Width + 1) / 96f, size.Height / 96f);
 			}
 		}
 	}
@@ -193,6 +193,7 @@ namespace C1.C1Preview
 			bitmap.SetResolution(96, 96);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			graphics.PageUnit = GraphicsUnit.Pixel;
+			graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 			return graphics;
 		}
 
@@ -422,11 +423,24 @@ namespace C1.C1Preview
 					using (System.Windows.Forms.PrintDialog dialog = new System.Windows.Forms.PrintDialog { Document = print, UseEXDialog = true })
 						if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
 				int next = 0;
-				print.QueryPageSettings += (s, e) => e.PageSettings.Landscape = next < Pages.Count && Pages[next].Settings.Landscape;
+				if (pageSettings == null)
+					print.QueryPageSettings += (s, e) =>
+					{
+						if (next >= Pages.Count) return;
+						SizeF size = Pages[next].Size;
+						e.PageSettings.Landscape = false;
+						e.PageSettings.PaperSize = new PaperSize("Page", (int)Math.Round(size.Width * 100), (int)Math.Round(size.Height * 100));
+					};
+				// Each page goes as a picture that the painter drew: printer graphics under Mono size fonts their own way.
 				print.PrintPage += (s, e) =>
 				{
-					e.Graphics.TranslateTransform(-e.PageSettings.HardMarginX, -e.PageSettings.HardMarginY);
-					if (next < Pages.Count) DrawPage(e.Graphics, next++);
+					using (Bitmap bitmap = Painter.RenderPage(this, next, 200))
+					{
+						e.Graphics.PageUnit = GraphicsUnit.Inch;
+						SizeF size = Pages[next].Size;
+						e.Graphics.DrawImage(bitmap, new RectangleF(-e.PageSettings.HardMarginX / 100f, -e.PageSettings.HardMarginY / 100f, size.Width, size.Height));
+					}
+					next++;
 					e.HasMorePages = next < Pages.Count;
 				};
 				print.Print();

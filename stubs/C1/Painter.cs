@@ -79,6 +79,22 @@ namespace C1.C1Preview
 
 		internal void DrawObject(RenderObject obj, RectangleF r) => DrawObject(obj, r, null);
 
+		/// <summary>Fills a shape; a hatch is filled in device pixels, as libgdiplus stretches hatches with the transform.</summary>
+		internal void Fill(Brush brush, Action<GraphicsPath> shape)
+		{
+			if (brush == null) return;
+			using (GraphicsPath path = new GraphicsPath())
+			{
+				shape(path);
+				if (!(brush is HatchBrush)) { Graphics.FillPath(brush, path); return; }
+				using (Matrix matrix = Graphics.Transform) path.Transform(matrix);
+				GraphicsState state = Graphics.Save();
+				Graphics.ResetTransform();
+				Graphics.FillPath(brush, path);
+				Graphics.Restore(state);
+			}
+		}
+
 		internal Pen Pen(LineDef line)
 		{
 			line = line ?? LineDef.Default;
@@ -93,8 +109,8 @@ namespace C1.C1Preview
 
 		internal static StringFormat Format(Style style, bool noWrap)
 		{
-			StringFormat format = new StringFormat(StringFormat.GenericTypographic);
-			format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+			// Not from StringFormat.GenericTypographic: Mono shares that one, and the callers change it.
+			StringFormat format = new StringFormat(StringFormatFlags.FitBlackBox | StringFormatFlags.NoClip | StringFormatFlags.MeasureTrailingSpaces) { Trimming = StringTrimming.None };
 			if (noWrap || !style.WordWrap) format.FormatFlags |= StringFormatFlags.NoWrap;
 			format.Alignment = style.TextAlignHorz == AlignHorzEnum.Center ? StringAlignment.Center : style.TextAlignHorz == AlignHorzEnum.Right ? StringAlignment.Far : StringAlignment.Near;
 			format.LineAlignment = style.TextAlignVert == AlignVertEnum.Center ? StringAlignment.Center : style.TextAlignVert == AlignVertEnum.Bottom ? StringAlignment.Far : StringAlignment.Near;
@@ -107,7 +123,9 @@ namespace C1.C1Preview
 			text = text.Replace("[PageNo]", (page?.PageNo ?? 1).ToString()).Replace("[PageCount]", document.Pages.Count.ToString());
 			RectangleF inner = RectangleF.FromLTRB(r.Left + (float)M.In(style.Padding.Left, 0), r.Top + (float)M.In(style.Padding.Top, 0),
 				r.Right - (float)M.In(style.Padding.Right, 0), r.Bottom - (float)M.In(style.Padding.Bottom, 0));
-			using (StringFormat format = Format(style, false))
+			// Text that fits on one line as measured is drawn unwrapped: scaled fonts come out a little wider.
+			bool oneLine = text.IndexOf('\n') < 0 && M.Text(text, style, float.MaxValue).Width <= inner.Width + 0.01;
+			using (StringFormat format = Format(style, oneLine))
 			using (Brush brush = new SolidBrush(style.TextColor))
 			{
 				GraphicsState state = Graphics.Save();

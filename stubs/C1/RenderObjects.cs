@@ -188,7 +188,7 @@ namespace C1.C1Preview
 		public Brush Fill { get; set; }
 		internal override void Draw(Painter p, RectangleF r)
 		{
-			if (Fill != null) p.Graphics.FillRectangle(Fill, r);
+			p.Fill(Fill, path => path.AddRectangle(r));
 			using (Pen pen = p.Pen(Line)) p.Graphics.DrawRectangle(pen, r.X, r.Y, r.Width, r.Height);
 		}
 	}
@@ -198,7 +198,7 @@ namespace C1.C1Preview
 		public RenderEllipse(Unit width, Unit height, LineDef line, Brush fill) : base(width, height, line, fill) { }
 		internal override void Draw(Painter p, RectangleF r)
 		{
-			if (Fill != null) p.Graphics.FillEllipse(Fill, r);
+			p.Fill(Fill, path => path.AddEllipse(r));
 			using (Pen pen = p.Pen(Line)) p.Graphics.DrawEllipse(pen, r);
 		}
 	}
@@ -221,7 +221,7 @@ namespace C1.C1Preview
 		public Brush Fill { get; set; }
 		internal override void Draw(Painter p, RectangleF r)
 		{
-			if (Fill != null) p.Graphics.FillPie(Fill, r.X, r.Y, r.Width, r.Height, StartAngle, SweepAngle);
+			p.Fill(Fill, path => path.AddPie(r.X, r.Y, r.Width, r.Height, StartAngle, SweepAngle));
 			using (Pen pen = p.Pen(Line)) p.Graphics.DrawPie(pen, r, StartAngle, SweepAngle);
 		}
 	}
@@ -252,7 +252,7 @@ namespace C1.C1Preview
 			{
 				if (Line.Closed)
 				{
-					if (Style.ShapeFillBrush != null) p.Graphics.FillPolygon(Style.ShapeFillBrush, points);
+					p.Fill(Style.ShapeFillBrush, path => path.AddPolygon(points));
 					p.Graphics.DrawPolygon(pen, points);
 				}
 				else p.Graphics.DrawLines(pen, points);

@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using LANVELIN.Unicode.EVVONEX;
+using Xunit;
+using static SysaRen.Tests.OI;
+
+namespace SysaRen.Tests
+{
+    [Collection("EVVONEX")]
+    public class OutputTests
+    {
+        private static string TempFile(string extension)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "evvonex-" + Guid.NewGuid().ToString("N") + extension);
+            return path;
+        }
+
+        private static int PdfPages(string path) => Regex.Matches(File.ReadAllText(path, System.Text.Encoding.ASCII), @"/Type\s*/Page\b(?!s)").Count;
+
+        private static void Job(int lines)
+        {
+            Set("HEADER", "Report" + VM + "" + VM + "Page 'P'");
+            for (int i = 0; i < lines; i++) Set("TEXT", "Line " + i);
+            Set("ADDTABLE", V("1440", "1440"), V("A", "B"), F(V(1, 2), V(3, 4)), "", "", "", "7");
+        }
+
+        [Fact]
+        public void TermExportsAPdfWithTheReportedPages()
+        {
+            string pdf = TempFile(".pdf");
+            Init(doc: F("Report", "", 6, pdf), window: V("4", "", "", "2"));
+            Job(90);
+            string pages = Get("PAGE");
+            Set("TERM");
+
+            Assert.Equal("%PDF", File.ReadAllText(pdf).Substring(0, 4));
+            Assert.Equal(int.Parse(pages), PdfPages(pdf));
+            Assert.True(PdfPages(pdf) >= 2);
+        }
+
+        [Fact]
+        public void TermExportsRtfAndHtml()
+        {
+            string rtf = TempFile(".rtf"), html = TempFile(".html");
+            Init(doc: F("Report", "", 1, rtf));
+            Job(3);
+            Set("TERM");
+            Init(doc: F("Report", "", 2, html));
+            Job(3);
+            Set("TERM");
+
+            Assert.StartsWith("{\\rtf1", File.ReadAllText(rtf));
+            Assert.Contains("\\pngblip", File.ReadAllText(rtf));
+            Assert.Contains("<img ", File.ReadAllText(html));
+            Assert.Contains("<title>Report</title>", File.ReadAllText(html));
+        }
+
+        [Fact]
+        public void TermInPreviewModeShowsTheViewer()
+        {
+            Init(window: V("2", "", "", "0"));
+            Job(90);
+            Set("TERM");
+            Viewer viewer = OI.Viewer;
+            Application.DoEvents();
+
+            Assert.True(viewer.Visible);
+            Assert.Equal(int.Parse(Get("PAGE")), viewer.PrintPreview.NavigationPanel.Items.Count);
+            Assert.True(viewer.NavPaneVisible);
+            Assert.Equal("", Get("CANCEL"));
+            Assert.Equal(1, Set("FOCUS"));
+            viewer.Close();
+            Assert.Equal("1", Get("CANCEL"));
+        }
+
+        [Fact]
+        public void TermInPrintModePrintsToTheNamedPrinter()
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
+            Directory.CreateDirectory(folder);
+            int before = Directory.GetFiles(folder, "*.pdf").Length;
+
+            Init(doc: "Printed", window: V("0"), printer: "PDF");
+            Job(3);
+            Set("TERM");
+
+            Stopwatch watch = Stopwatch.StartNew();
+            while (Directory.GetFiles(folder, "*.pdf").Length == before && watch.Elapsed < TimeSpan.FromSeconds(60)) Thread.Sleep(250);
+            Assert.Equal(before + 1, Directory.GetFiles(folder, "*.pdf").Length);
+        }
+
+        private static int ReportPages(int rows)
+        {
+            string pdf = TempFile(".pdf");
+            string options = F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "", "PDF", pdf);
+            string columns = F(V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Amount", "N", 100, 0, 1, 0, 0, 1, 0, "R"));
+            string body = string.Join(FM.ToString(), Enumerable.Range(1, rows).Select(i => V("Row " + i, i * 10)));
+            Open();
+            Api.PrintReportTableList("Direct", options, columns, body, F(V("Total", 1)), "");
+            return PdfPages(pdf);
+        }
+
+        [Fact]
+        public void PrintReportTableListWritesAPdfThatGrowsWithTheRows()
+        {
+            Assert.Equal(1, ReportPages(0));
+            int few = ReportPages(10), many = ReportPages(200);
+            Assert.Equal(1, few);
+            Assert.True(many > 2);
+        }
+    }
+}
