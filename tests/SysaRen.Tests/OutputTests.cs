@@ -113,5 +113,17 @@ namespace SysaRen.Tests
             Assert.Equal(1, few);
             Assert.True(many > 2);
         }
+
+        [Fact]
+        public void TestPreviewShowsTheSampleAcrossItsPages()
+        {
+            Open();
+            Api.TestPreview(true);
+
+            Viewer viewer = Application.OpenForms.OfType<Viewer>().Last(v => v.Text == "Sample");
+            Assert.True(viewer.Visible);
+            Assert.True(viewer.Document.Pages.Count > 5);
+            viewer.Close();
+        }
     }
 }
