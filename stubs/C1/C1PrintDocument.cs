@@ -406,7 +406,7 @@ namespace C1.C1Preview
 		// --- output ---
 
 		/// <summary>Draws one page (0-based) on a Graphics.</summary>
-		public void DrawPage(Graphics graphics, int index) => new Painter(graphics, this).PaintPage(Pages[index]);
+		internal void DrawPage(Graphics graphics, int index) => new Painter(graphics, this).PaintPage(Pages[index]);
 
 		public void Print(PrinterSettings printerSettings) => Print(printerSettings, null, false);
 		public void Print(PrinterSettings printerSettings, bool showDialog) => Print(printerSettings, null, showDialog);

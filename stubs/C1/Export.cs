@@ -40,6 +40,12 @@ namespace C1.C1Preview.Export
 		}
 
 		protected static string Html(string text) => System.Net.WebUtility.HtmlEncode(text ?? "");
+
+		protected static void WriteText(Stream stream, string text)
+		{
+			byte[] bytes = Encoding.UTF8.GetBytes(text);
+			stream.Write(bytes, 0, bytes.Length);
+		}
 	}
 
 	public class PdfExporter : Exporter
@@ -77,8 +83,7 @@ namespace C1.C1Preview.Export
 				rtf.Append("}\n");
 			});
 			rtf.Append("}");
-			byte[] bytes = Encoding.ASCII.GetBytes(rtf.ToString());
-			stream.Write(bytes, 0, bytes.Length);
+			WriteText(stream, rtf.ToString());
 		}
 	}
 
@@ -90,8 +95,7 @@ namespace C1.C1Preview.Export
 			ForEachPage((png, size) => html.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
 				"<div class=\"page\"><img style=\"width:{0}in;height:{1}in\" src=\"data:image/png;base64,{2}\"></div>\n", size.Width, size.Height, Convert.ToBase64String(png)));
 			html.Append("</body></html>\n");
-			byte[] bytes = Encoding.UTF8.GetBytes(html.ToString());
-			stream.Write(bytes, 0, bytes.Length);
+			WriteText(stream, html.ToString());
 		}
 	}
 
@@ -104,8 +108,7 @@ namespace C1.C1Preview.Export
 			ForEachPage((png, size) => xml.AppendFormat(System.Globalization.CultureInfo.InvariantCulture,
 				"<Page no=\"{0}\" width=\"{1}in\" height=\"{2}in\">{3}</Page>\n", ++n, size.Width, size.Height, Convert.ToBase64String(png)));
 			xml.Append("</C1PrintDocument>\n");
-			byte[] bytes = Encoding.UTF8.GetBytes(xml.ToString());
-			stream.Write(bytes, 0, bytes.Length);
+			WriteText(stream, xml.ToString());
 		}
 	}
 }

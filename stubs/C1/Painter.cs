@@ -10,7 +10,7 @@ using System.Linq;
 namespace C1.C1Preview
 {
 	/// <summary>Draws a page of a document on a Graphics, in inches; text in pixels of 1/96 inch, as libgdiplus sizes fonts.</summary>
-	public class Painter
+	internal class Painter
 	{
 		internal readonly Graphics Graphics;
 		internal readonly Measure M;
@@ -25,7 +25,7 @@ namespace C1.C1Preview
 		}
 
 		/// <summary>A page as a bitmap at the given resolution, white behind.</summary>
-		public static Bitmap RenderPage(C1PrintDocument document, int index, float dpi)
+		internal static Bitmap RenderPage(C1PrintDocument document, int index, float dpi)
 		{
 			SizeF size = document.Pages[index].Size;
 			Bitmap bitmap = new Bitmap(Math.Max(1, (int)(size.Width * dpi)), Math.Max(1, (int)(size.Height * dpi)), PixelFormat.Format24bppRgb);

@@ -9,7 +9,7 @@ using C1.C1Preview;
 
 namespace C1.Win.C1Preview
 {
-	public enum ZoomModeEnum { Custom, ActualSize, PageWidth, WholePage }
+	public enum ZoomModeEnum { Custom, PageWidth, WholePage }
 
 	/// <summary>The pages of a document, one under another, at the zoom asked for.</summary>
 	public class C1PreviewPane : ScrollableControl
@@ -47,7 +47,6 @@ namespace C1.Win.C1Preview
 				{
 					case ZoomModeEnum.PageWidth: return Math.Max(8f, (ClientSize.Width - 2 * Gap - SystemInformation.VerticalScrollBarWidth) / page.Width);
 					case ZoomModeEnum.WholePage: return Math.Max(8f, Math.Min((ClientSize.Width - 2 * Gap) / page.Width, (ClientSize.Height - 2 * Gap) / page.Height));
-					case ZoomModeEnum.ActualSize: return 96f;
 					default: return 96f * (float)zoomFactor;
 				}
 			}

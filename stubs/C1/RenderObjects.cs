@@ -83,7 +83,6 @@ namespace C1.C1Preview
 
 	public class RenderText : RenderObject
 	{
-		public RenderText() : this("") { }
 		public RenderText(string text) { Text = text; }
 		public string Text { get; set; }
 		internal virtual string PlainText => Text ?? "";
@@ -106,7 +105,6 @@ namespace C1.C1Preview
 	public class RenderRichText : RenderText
 	{
 		public RenderRichText(string rtf) : base(rtf) { }
-		public string Rtf { get => Text; set => Text = value; }
 		internal override string PlainText => RtfToText(Text ?? "");
 
 		internal static string RtfToText(string rtf)

@@ -83,8 +83,6 @@ namespace C1.C1Preview
 			if (IsPercent) return parent * Value / 100.0;
 			return Value / PerInch(Units == UnitTypeEnum.Document ? documentUnit : Units);
 		}
-
-		public override string ToString() => IsAuto ? "Auto" : IsPercent ? Value.ToString(CultureInfo.InvariantCulture) + "%" : Value.ToString(CultureInfo.InvariantCulture) + Units;
 	}
 
 	public struct UnitPoint

@@ -121,6 +121,18 @@ namespace SysaRen.Tests
         }
 
         [Fact]
+        public void PageColumnsFillBeforeANewPage()
+        {
+            Init(layout: F(0, 1, "", V(2)));
+            for (int i = 0; i < 100; i++) Set("TEXT", "Line " + i);
+            Assert.Equal("1", Get("PAGE"));
+
+            Init();
+            for (int i = 0; i < 100; i++) Set("TEXT", "Line " + i);
+            Assert.Equal("2", Get("PAGE"));
+        }
+
+        [Fact]
         public void HeadersAndFootersWithPageAndDateCodes()
         {
             Init();
