@@ -27,6 +27,7 @@ namespace SysaRen.Tests
             Assert.Equal("{\r\n  \"a\": [\r\n    1\r\n  ],\r\n  \"z\": \"a\\/b\"\r\n}",
                 root.ToJson(JsonOptions.Pretty | JsonOptions.SortMembers | JsonOptions.DropNulls | JsonOptions.EscapeSolidus, 2));
             Assert.Equal("{\"z\":\"a/b\",\"m\":null,\"a\":[1]}", root.ToJson());
+            Assert.Equal("{\"z\":\"a/b\",\"a\":[1]}", root.ToJson(JsonOptions.DropNulls));
         }
 
         [Fact]
