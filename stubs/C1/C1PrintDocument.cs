@@ -84,18 +84,20 @@ namespace C1.C1Preview
 		public RenderArea Watermark { get; set; }
 		public RenderArea Overlay { get; set; }
 		public ColumnDefCollection Columns { get; set; } = new ColumnDefCollection();
+
+		/// <summary>This layout with other page settings.</summary>
+		internal PageLayout With(PageSettings settings) => new PageLayout
+		{
+			PageSettings = settings, PageHeader = PageHeader, PageFooter = PageFooter,
+			Watermark = Watermark, Overlay = Overlay, Columns = Columns
+		};
 	}
 
 	public abstract class LayoutChangeBase
 	{
 		protected LayoutChangeBase(PageLayout pageLayout)
 		{
-			PageLayout = new PageLayout
-			{
-				PageSettings = pageLayout.PageSettings.Clone(),
-				PageHeader = pageLayout.PageHeader, PageFooter = pageLayout.PageFooter,
-				Watermark = pageLayout.Watermark, Overlay = pageLayout.Overlay, Columns = pageLayout.Columns
-			};
+			PageLayout = pageLayout.With(pageLayout.PageSettings.Clone());
 		}
 		public PageLayout PageLayout { get; }
 	}
@@ -249,7 +251,7 @@ namespace C1.C1Preview
 		public double AvailableBlockFlowHeight => new Measure(this).Out(Area().Height - flowY);
 		public PageArea CurrentPageArea { get { RectangleF a = Area(); Measure m = new Measure(this); return new PageArea(new RectangleD(m.Out(a.X), m.Out(a.Y), m.Out(a.Width), m.Out(a.Height))); } }
 		public Page CurrentPage => page ?? new Page(0, PageLayout.PageSettings);
-		public PageLayout CurrentPageLayout => new PageLayout { PageSettings = CurrentSettings, PageHeader = PageLayout.PageHeader, PageFooter = PageLayout.PageFooter, Watermark = PageLayout.Watermark, Overlay = PageLayout.Overlay, Columns = PageLayout.Columns };
+		public PageLayout CurrentPageLayout => PageLayout.With(CurrentSettings);
 		internal PageSettings CurrentSettings => settings ?? PageLayout.PageSettings;
 
 		// --- layout ---
@@ -279,7 +281,8 @@ namespace C1.C1Preview
 			area.Doc = this;
 			SizeF size = PageSize(s);
 			float width = size.Width - (float)s.LeftMargin.ToInches(DefaultUnit) - (float)s.RightMargin.ToInches(DefaultUnit);
-			return (float)area.HeightAt(new Measure(this), area.BlockWidth(new Measure(this), width, true));
+			Measure m = new Measure(this);
+			return (float)area.BlockHeight(m, area.BlockWidth(m, width, true));
 		}
 
 		private int Columns => Math.Max(1, PageLayout.Columns.Count);
@@ -337,7 +340,7 @@ namespace C1.C1Preview
 				{
 					RectangleF area = ColumnArea();
 					float width = (float)obj.BlockWidth(m, area.Width, true);
-					float height = (float)obj.HeightAt(m, width);
+					float height = (float)obj.BlockHeight(m, width);
 					if (flowY > 0 && flowY + height > area.Height) { NextColumn(); area = ColumnArea(); }
 					Place(obj, new RectangleF(area.X + FlowOffset(obj, area.Width, width), area.Y + flowY, width, height), null);
 					flowY += height;
@@ -396,7 +399,7 @@ namespace C1.C1Preview
 			Measure m = new Measure(this);
 			float left = (float)m.In(x, 0), top = (float)m.In(y, 0);
 			float w = width.HasValue ? (float)m.In(width.Value, page.Size.Width) : (float)obj.BlockWidth(m, page.Size.Width - left, false);
-			float h = height.HasValue ? (float)m.In(height.Value, 0) : (float)obj.HeightAt(m, w);
+			float h = height.HasValue ? (float)m.In(height.Value, 0) : (float)obj.BlockHeight(m, w);
 			Place(obj, new RectangleF(left, top, w, h), null);
 		}
 

@@ -21,7 +21,6 @@ namespace C1.C1Preview.Export
 
 		public void Export(string fileName)
 		{
-			if (Document.Pages.Count == 0) Document.Generate();
 			using (Stream stream = File.Create(fileName)) Write(stream);
 		}
 

@@ -77,8 +77,6 @@ namespace C1.C1Preview
 			Line(b.Bottom, r.Left, r.Bottom, r.Right, r.Bottom);
 		}
 
-		internal void DrawObject(RenderObject obj, RectangleF r) => DrawObject(obj, r, null);
-
 		/// <summary>Fills a shape; a hatch is filled in device pixels, as libgdiplus stretches hatches with the transform.</summary>
 		internal void Fill(Brush brush, Action<GraphicsPath> shape)
 		{
@@ -157,7 +155,7 @@ namespace C1.C1Preview
 				{
 					RectangleF cellBox = RectangleF.FromLTRB(xs[c], ys[i], xs[c + 1], ys[i + 1]);
 					TableCell cell = table.CellAt(rows[i], c);
-					Color back = cell != null ? cell.Style.BackColor : BackOf(table, rows[i], c);
+					Color back = cell != null ? cell.Style.BackColor : Style.BackColorOf(table.SiblingStyles(rows[i], c));
 					if (back.A > 0) using (Brush brush = new SolidBrush(back)) Graphics.FillRectangle(brush, cellBox);
 					if (cell?.RenderObject == null) continue;
 					Offsets a = table.CellStyle.Padding, b = cell.Style.Padding;
@@ -175,12 +173,6 @@ namespace C1.C1Preview
 				int first = rows.FindIndex(group.Contains), last = rows.FindLastIndex(group.Contains);
 				if (first >= 0) GridLines(group.Style.GridLines, xs, ys, first, last + 1);
 			}
-		}
-
-		private static Color BackOf(RenderTable table, int row, int col)
-		{
-			foreach (Style s in table.SiblingStyles(row, col)) if (s.BackColor.A > 0) return s.BackColor;
-			return Color.Transparent;
 		}
 
 		private void GridLines(Lines lines, float[] xs, float[] ys, int first, int end)

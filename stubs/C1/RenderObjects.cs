@@ -57,7 +57,7 @@ namespace C1.C1Preview
 			Measure m = new Measure(Document);
 			double parent = Parent is RenderArea area && area.IsBody ? m.AreaWidth : m.PageWidth;
 			double w = width.IsAuto ? BlockWidth(m, parent, false) : m.In(width, parent);
-			double h = height.IsAuto ? (this.height.HasValue && !this.height.Value.IsAuto ? m.In(this.height.Value, 0) : HeightAt(m, w)) : m.In(height, 0);
+			double h = height.IsAuto ? BlockHeight(m, w) : m.In(height, 0);
 			return new SizeD(m.Out(w), m.Out(h));
 		}
 
@@ -68,6 +68,9 @@ namespace C1.C1Preview
 			return fill && FillsWidth ? parent : Math.Min(NaturalWidth(m, parent), Math.Max(parent, 0.01));
 		}
 
+		/// <summary>The height the object takes at this width: its own, or what its content needs.</summary>
+		internal double BlockHeight(Measure m, double width) => height.HasValue && !height.Value.IsAuto ? m.In(height.Value, 0) : HeightAt(m, width);
+
 		internal virtual bool FillsWidth => false;
 		internal abstract double NaturalWidth(Measure m, double parent);
 		internal abstract double HeightAt(Measure m, double width);
@@ -77,7 +80,7 @@ namespace C1.C1Preview
 	public class RenderEmpty : RenderObject
 	{
 		internal override double NaturalWidth(Measure m, double parent) => 0;
-		internal override double HeightAt(Measure m, double width) => height.HasValue ? m.In(height.Value, 0) : 0;
+		internal override double HeightAt(Measure m, double width) => 0;
 		internal override void Draw(Painter p, RectangleF r) { }
 	}
 
@@ -146,7 +149,6 @@ namespace C1.C1Preview
 		internal override double NaturalWidth(Measure m, double parent) => Image.Width / (double)(Image.HorizontalResolution > 0 ? Image.HorizontalResolution : 96);
 		internal override double HeightAt(Measure m, double width)
 		{
-			if (height.HasValue && !height.Value.IsAuto) return m.In(height.Value, 0);
 			double natural = NaturalWidth(m, 0);
 			double h = Image.Height / (double)(Image.VerticalResolution > 0 ? Image.VerticalResolution : 96);
 			return natural > 0 ? h * width / natural : h;
@@ -157,8 +159,8 @@ namespace C1.C1Preview
 	/// <summary>A shape: its size is its own Width and Height.</summary>
 	public abstract class RenderShapeBase : RenderObject
 	{
-		internal override double NaturalWidth(Measure m, double parent) => width.HasValue ? m.In(width.Value, parent) : 0;
-		internal override double HeightAt(Measure m, double w) => height.HasValue ? m.In(height.Value, 0) : 0;
+		internal override double NaturalWidth(Measure m, double parent) => 0;
+		internal override double HeightAt(Measure m, double w) => 0;
 		internal LineDef LineOrStyle(LineDef line) => line ?? Style.ShapeLine;
 	}
 
@@ -318,23 +320,14 @@ namespace C1.C1Preview
 	public class RenderArea : RenderObject
 	{
 		public RenderArea() { Children = new RenderObjectCollection(this); }
-		public RenderObjectCollection Children { get; private set; }
+		public RenderObjectCollection Children { get; }
 		internal bool IsBody;
 		internal override bool FillsWidth => true;
-
-		public override RenderObject Clone()
-		{
-			RenderArea copy = (RenderArea)base.Clone();
-			copy.Children = new RenderObjectCollection(copy);
-			foreach (RenderObject child in Children) copy.Children.Add(child.Clone());
-			return copy;
-		}
 
 		internal override double NaturalWidth(Measure m, double parent) => Children.Select(c => c.NaturalWidth(m, parent)).DefaultIfEmpty(0).Max();
 		internal override double HeightAt(Measure m, double width)
 		{
-			if (height.HasValue && !height.Value.IsAuto) return m.In(height.Value, 0);
-			return Children.Where(c => !c.y.HasValue).Sum(c => c.HeightAt(m, c.BlockWidth(m, width, true)))
+			return Children.Where(c => !c.y.HasValue).Sum(c => c.BlockHeight(m, c.BlockWidth(m, width, true)))
 				+ m.In(Style.Padding.Top, 0) + m.In(Style.Padding.Bottom, 0);
 		}
 
@@ -348,12 +341,12 @@ namespace C1.C1Preview
 				if (child.y.HasValue || child.x.HasValue)
 				{
 					float cx = r.X + (float)p.M.In(child.X, 0), cy = r.Y + (float)p.M.In(child.Y, 0);
-					p.DrawObject(child, new RectangleF(cx, cy, w, (float)child.HeightAt(p.M, w)));
+					p.DrawObject(child, new RectangleF(cx, cy, w, (float)child.BlockHeight(p.M, w)), null);
 				}
 				else
 				{
-					float h = (float)child.HeightAt(p.M, w);
-					p.DrawObject(child, new RectangleF(r.X, top, w, h));
+					float h = (float)child.BlockHeight(p.M, w);
+					p.DrawObject(child, new RectangleF(r.X, top, w, h), null);
 					top += h;
 				}
 			}

@@ -33,17 +33,15 @@ namespace C1.C1Preview
 		public TableVector this[int index] { get { table.Grow(rows ? index : -1, rows ? -1 : index); return table.Vectors(rows)[index]; } }
 		public int Count => table.Vectors(rows).Count;
 
-		public void Insert(int index) => Insert(index, 1);
-		public void Insert(int index, int count)
+		public void Insert(int index)
 		{
 			table.Grow(rows ? index - 1 : -1, rows ? -1 : index - 1);
-			for (int i = 0; i < count; i++)
-				if (rows) table.RowList.Insert(index, table.NewVector());
-				else
-				{
-					table.ColList.Insert(index, table.NewVector());
-					foreach (TableVector row in table.RowList) if (row.Cells.Count > index) row.Cells.Insert(index, null);
-				}
+			if (rows) table.RowList.Insert(index, table.NewVector());
+			else
+			{
+				table.ColList.Insert(index, table.NewVector());
+				foreach (TableVector row in table.RowList) if (row.Cells.Count > index) row.Cells.Insert(index, null);
+			}
 		}
 
 		public void Delete(int index) => Delete(index, 1);
@@ -183,41 +181,6 @@ namespace C1.C1Preview
 
 		internal bool IsHeaderRow(int row) => Groups.Any(g => g.Header == TableHeaderEnum.Page && g.Contains(row));
 
-		public override RenderObject Clone()
-		{
-			RenderTable copy = (RenderTable)base.Clone();
-			copy.RowList = new List<TableVector>();
-			copy.ColList = new List<TableVector>();
-			copy.Groups = new List<TableVectorGroup>();
-			copy.CellStyle = new Style(() => copy.Style);
-			copy.CellStyle.AssignNonInheritedFrom(CellStyle);
-			copy.Cells = new TableCellCollection(copy);
-			copy.Rows = new TableVectorCollection(copy, true);
-			copy.Cols = new TableVectorCollection(copy, false);
-			copy.RowGroups = new TableVectorGroupCollection(copy);
-			copy.Grow(RowList.Count - 1, ColList.Count - 1);
-			for (int i = 0; i < ColList.Count; i++) { copy.ColList[i].Style.AssignNonInheritedFrom(ColList[i].Style); copy.ColList[i].Width = ColList[i].Width; }
-			for (int r = 0; r < RowList.Count; r++)
-			{
-				copy.RowList[r].Style.AssignNonInheritedFrom(RowList[r].Style);
-				for (int c = 0; c < RowList[r].Cells.Count; c++)
-				{
-					TableCell cell = CellAt(r, c);
-					if (cell == null) continue;
-					TableCell target = copy.Cells[r, c];
-					target.Style.AssignNonInheritedFrom(cell.Style);
-					if (cell.RenderObject != null) target.RenderObject = cell.RenderObject.Clone();
-				}
-			}
-			foreach (TableVectorGroup g in Groups)
-			{
-				TableVectorGroup target = copy.RowGroups[g.Start, g.Count];
-				target.Style.AssignNonInheritedFrom(g.Style);
-				target.Header = g.Header;
-			}
-			return copy;
-		}
-
 		internal double CellPadding(Measure m, TableCell cell, bool horizontal)
 		{
 			Offsets a = CellStyle.Padding, b = cell?.Style.Padding ?? new Offsets();
@@ -264,7 +227,7 @@ namespace C1.C1Preview
 			{
 				TableCell cell = CellAt(row, c);
 				if (cell?.RenderObject == null) continue;
-				double h = cell.RenderObject.HeightAt(m, Math.Max(widths[c] - CellPadding(m, cell, true), 0.01)) + CellPadding(m, cell, false);
+				double h = cell.RenderObject.BlockHeight(m, Math.Max(widths[c] - CellPadding(m, cell, true), 0.01)) + CellPadding(m, cell, false);
 				height = any ? Math.Max(height, h) : h;
 				any = true;
 			}

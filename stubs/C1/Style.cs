@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 
 namespace C1.C1Preview
 {
@@ -92,16 +93,14 @@ namespace C1.C1Preview
 		public FlowAlignEnum FlowAlign { get => Own("FlowAlign", FlowAlignEnum.Left); set => Set("FlowAlign", value); }
 
 		/// <summary>The background: the style's own, or a row's, group's or column's for a cell.</summary>
-		public Color BackColor
+		public Color BackColor { get => BackColorOf(new[] { this }.Concat(siblings())); set => Set("BackColor", value); }
+
+		/// <summary>The first background that one of the styles has set.</summary>
+		internal static Color BackColorOf(IEnumerable<Style> styles)
 		{
-			get
-			{
-				if (values.TryGetValue("BackColor", out object value)) return (Color)value;
-				foreach (Style s in siblings())
-					if (s.values.TryGetValue("BackColor", out value)) return (Color)value;
-				return Color.Transparent;
-			}
-			set => Set("BackColor", value);
+			foreach (Style s in styles)
+				if (s.values.TryGetValue("BackColor", out object value)) return (Color)value;
+			return Color.Transparent;
 		}
 
 		public Font Font

@@ -14,11 +14,7 @@ namespace SysaRen.Tests
     [Collection("EVVONEX")]
     public class OutputTests
     {
-        private static string TempFile(string extension)
-        {
-            string path = Path.Combine(Path.GetTempPath(), "evvonex-" + Guid.NewGuid().ToString("N") + extension);
-            return path;
-        }
+        private static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "evvonex-" + Guid.NewGuid().ToString("N") + extension);
 
         private static int PdfPages(string path) => Regex.Matches(File.ReadAllText(path, System.Text.Encoding.ASCII), @"/Type\s*/Page\b(?!s)").Count;
 
