@@ -16,6 +16,7 @@ namespace LANVELIN.Unicode.EVVONEX
 			Icon = Resources.Print;
 			Width = 900;
 			Height = 700;
+			StartPosition = FormStartPosition.Manual;
 			PrintPreview = new C1PrintPreviewControl { Name = "PrintPreview", Dock = DockStyle.Fill };
 			Controls.Add(PrintPreview);
 		}

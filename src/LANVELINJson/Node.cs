@@ -105,9 +105,11 @@ namespace LANVELIN.Json
                     break;
                 case NodeType.ArrayNode:
                     builder.Append('[');
+                    int k = 0;
                     for (int i = 0; i < _array.Count; i++)
                     {
-                        if (i > 0)
+                        if (dropNulls && _array[i].IsNull) continue;
+                        if (k++ > 0)
                             builder.Append(',');
                         _array[i].AddToJson(builder, options);
                     }
@@ -141,9 +143,11 @@ namespace LANVELIN.Json
             {
                 case NodeType.ArrayNode:
                     builder.Append("[\r\n");
+                    int k = 0;
                     for (int i = 0; i < _array.Count; i++)
                     {
-                        if (i > 0)
+                        if ((options & JsonOptions.DropNulls) != 0 && _array[i].IsNull) continue;
+                        if (k++ > 0)
                             builder.Append(",\r\n");
                         builder.Append(new string(' ', (level + 1) * tabSize));
                         _array[i].AddToPrettyJson(builder, options, tabSize, level + 1);

@@ -412,19 +412,16 @@ namespace C1.C1Preview
 		internal void DrawPage(Graphics graphics, int index) => new Painter(graphics, this).PaintPage(Pages[index]);
 
 		public void Print(PrinterSettings printerSettings) => Print(printerSettings, null, false);
-		public void Print(PrinterSettings printerSettings, bool showDialog) => Print(printerSettings, null, showDialog);
+		public void Print(PrinterSettings printerSettings, bool showProgress) => Print(printerSettings, null, showProgress);
 
-		/// <summary>Prints the pages through System.Drawing.Printing, after a print dialog when asked.</summary>
-		public void Print(PrinterSettings printerSettings, System.Drawing.Printing.PageSettings pageSettings, bool showDialog)
+		/// <summary>Prints the pages through System.Drawing.Printing straight away; no progress window is shown.</summary>
+		public void Print(PrinterSettings printerSettings, System.Drawing.Printing.PageSettings pageSettings, bool showProgress)
 		{
 			using (PrintDocument print = new PrintDocument())
 			{
 				print.PrinterSettings = printerSettings ?? new PrinterSettings();
 				print.DocumentName = DocumentInfo.Title;
 				if (pageSettings != null) print.DefaultPageSettings = pageSettings;
-				if (showDialog)
-					using (System.Windows.Forms.PrintDialog dialog = new System.Windows.Forms.PrintDialog { Document = print, UseEXDialog = true })
-						if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
 				int next = 0;
 				if (pageSettings == null)
 					print.QueryPageSettings += (s, e) =>

@@ -22,12 +22,12 @@ namespace SysaRen.Tests
         [Fact]
         public void OptionsSortDropAndEscape()
         {
-            Node root = Parser.Parse("{\"z\":\"a/b\",\"m\":null,\"a\":[1]}");
+            Node root = Parser.Parse("{\"z\":\"a/b\",\"m\":null,\"a\":[null,1,null,2]}");
 
-            Assert.Equal("{\r\n  \"a\": [\r\n    1\r\n  ],\r\n  \"z\": \"a\\/b\"\r\n}",
+            Assert.Equal("{\r\n  \"a\": [\r\n    1,\r\n    2\r\n  ],\r\n  \"z\": \"a\\/b\"\r\n}",
                 root.ToJson(JsonOptions.Pretty | JsonOptions.SortMembers | JsonOptions.DropNulls | JsonOptions.EscapeSolidus, 2));
-            Assert.Equal("{\"z\":\"a/b\",\"m\":null,\"a\":[1]}", root.ToJson());
-            Assert.Equal("{\"z\":\"a/b\",\"a\":[1]}", root.ToJson(JsonOptions.DropNulls));
+            Assert.Equal("{\"z\":\"a/b\",\"m\":null,\"a\":[null,1,null,2]}", root.ToJson());
+            Assert.Equal("{\"z\":\"a/b\",\"a\":[1,2]}", root.ToJson(JsonOptions.DropNulls));
         }
 
         [Fact]

@@ -74,20 +74,51 @@ namespace SysaRen.Tests
             Assert.Equal("1", Get("CANCEL"));
         }
 
-        [Fact]
-        public void TermInPrintModePrintsToTheNamedPrinter()
+        /// <summary>Runs a job and waits for what CUPS's PDF printer writes to ~/PDF; answers the number of new files.</summary>
+        private static int FilesPrintedBy(Action job)
         {
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
             Directory.CreateDirectory(folder);
             int before = Directory.GetFiles(folder, "*.pdf").Length;
-
-            Init(doc: "Printed", window: V("0"), printer: "PDF");
-            Job(3);
-            Set("TERM");
+            job();
 
             Stopwatch watch = Stopwatch.StartNew();
             while (Directory.GetFiles(folder, "*.pdf").Length == before && watch.Elapsed < TimeSpan.FromSeconds(60)) Thread.Sleep(250);
-            Assert.Equal(before + 1, Directory.GetFiles(folder, "*.pdf").Length);
+            return Directory.GetFiles(folder, "*.pdf").Length - before;
+        }
+
+        [Fact]
+        public void TermInPrintModePrintsToTheNamedPrinter()
+        {
+            Assert.Equal(1, FilesPrintedBy(() =>
+            {
+                Init(doc: "Printed", window: V("0"), printer: "PDF");
+                Job(3);
+                Set("TERM");
+            }));
+        }
+
+        [Fact]
+        public void TermInWindowStyleFivePlacesTheViewerWhereInitSays()
+        {
+            Init(window: F(V("5", "0", "0", "0"), "100", "100", "80", "700", "600"));
+            Job(3);
+            Set("TERM");
+            Viewer viewer = OI.Viewer;
+            Application.DoEvents();
+
+            Assert.Equal(new System.Drawing.Rectangle(100, 80, 600, 520), viewer.Bounds);
+            viewer.Close();
+        }
+
+        [Fact]
+        public void PrintReportTableListDirectPrintsToTheNamedPrinter()
+        {
+            Assert.Equal(1, FilesPrintedBy(() =>
+            {
+                Open();
+                Api.PrintReportTableList("Direct", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "PDF"), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
+            }));
         }
 
         private static int ReportPages(int rows)
