@@ -421,16 +421,18 @@ namespace C1.C1Preview
 			{
 				print.PrinterSettings = printerSettings ?? new PrinterSettings();
 				print.DocumentName = DocumentInfo.Title;
-				if (pageSettings != null) print.DefaultPageSettings = pageSettings;
+				if (pageSettings != null) print.DefaultPageSettings = (System.Drawing.Printing.PageSettings)pageSettings.Clone();
 				int next = 0;
-				if (pageSettings == null)
-					print.QueryPageSettings += (s, e) =>
-					{
-						if (next >= Pages.Count) return;
-						SizeF size = Pages[next].Size;
-						e.PageSettings.Landscape = false;
-						e.PageSettings.PaperSize = new PaperSize("Page", (int)Math.Round(size.Width * 100), (int)Math.Round(size.Height * 100));
-					};
+				// Each sheet takes its page's size and orientation; Mono sizes the sheet from the default page settings when printing starts.
+				Action<System.Drawing.Printing.PageSettings> sheet = p =>
+				{
+					if (next >= Pages.Count) return;
+					SizeF size = Pages[next].Size;
+					p.Landscape = false;
+					p.PaperSize = new PaperSize("Page", (int)Math.Round(size.Width * 100), (int)Math.Round(size.Height * 100));
+				};
+				sheet(print.DefaultPageSettings);
+				print.QueryPageSettings += (s, e) => sheet(e.PageSettings);
 				// Each page goes as a picture that the painter drew: printer graphics under Mono size fonts their own way.
 				print.PrintPage += (s, e) =>
 				{

@@ -74,23 +74,23 @@ namespace SysaRen.Tests
             Assert.Equal("1", Get("CANCEL"));
         }
 
-        /// <summary>Runs a job and waits for what CUPS's PDF printer writes to ~/PDF; answers the number of new files.</summary>
-        private static int FilesPrintedBy(Action job)
+        /// <summary>Runs a job and waits for what CUPS's PDF printer writes to ~/PDF; answers the new files once written.</summary>
+        private static string[] FilesPrintedBy(Action job)
         {
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
             Directory.CreateDirectory(folder);
-            int before = Directory.GetFiles(folder, "*.pdf").Length;
+            string[] before = Directory.GetFiles(folder, "*.pdf"), printed;
             job();
 
             Stopwatch watch = Stopwatch.StartNew();
-            while (Directory.GetFiles(folder, "*.pdf").Length == before && watch.Elapsed < TimeSpan.FromSeconds(60)) Thread.Sleep(250);
-            return Directory.GetFiles(folder, "*.pdf").Length - before;
+            while (((printed = Directory.GetFiles(folder, "*.pdf").Except(before).ToArray()).Length == 0 || !printed.All(f => File.ReadAllText(f).Contains("%%EOF"))) && watch.Elapsed < TimeSpan.FromSeconds(60)) Thread.Sleep(250);
+            return printed;
         }
 
         [Fact]
         public void TermInPrintModePrintsToTheNamedPrinter()
         {
-            Assert.Equal(1, FilesPrintedBy(() =>
+            Assert.Single(FilesPrintedBy(() =>
             {
                 Init(doc: "Printed", window: V("0"), printer: "PDF");
                 Job(3);
@@ -114,11 +114,12 @@ namespace SysaRen.Tests
         [Fact]
         public void PrintReportTableListDirectPrintsToTheNamedPrinter()
         {
-            Assert.Equal(1, FilesPrintedBy(() =>
+            string pdf = Assert.Single(FilesPrintedBy(() =>
             {
                 Open();
                 Api.PrintReportTableList("Direct", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "PDF"), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
             }));
+            Assert.Contains("/MediaBox [0 0 792 612]", File.ReadAllText(pdf));
         }
 
         private static int ReportPages(int rows)
