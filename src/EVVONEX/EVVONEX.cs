@@ -600,7 +600,7 @@ namespace LANVELIN.Unicode.EVVONEX
                             mainTable.Cells[rowLoc, x++].RenderObject.Clip = true;
                         }
 
-                        if ((i % groupSize) >= maxGroups)
+                        if (groupSize > 0 && (i % groupSize) >= maxGroups)
                         {
                             mainTable.Rows[rowLoc].Style.BackColor = altRowColor;
                         }
@@ -636,8 +636,8 @@ namespace LANVELIN.Unicode.EVVONEX
 						if (string.IsNullOrEmpty(savePath))
 						{
 							System.Windows.Forms.SaveFileDialog saveDialog = new System.Windows.Forms.SaveFileDialog();
-							saveDialog.DefaultExt = "pdf";
-							saveDialog.Filter = "Adobe Acrobat Document (*.pdf)|*.pdf";
+							saveDialog.DefaultExt = ((string)optionsArray[13]).ToLower();
+							saveDialog.Filter = exporter is RtfExporter ? "Rich Text Format (*.rtf)|*.rtf" : exporter is HtmlExporter ? "HTML Document (*.html)|*.html" : "Adobe Acrobat Document (*.pdf)|*.pdf";
 							saveDialog.InitialDirectory = Environment.CurrentDirectory;
 
 							if (saveDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -659,13 +659,13 @@ namespace LANVELIN.Unicode.EVVONEX
 								System.Windows.Forms.PrintDialog saveDialog = new System.Windows.Forms.PrintDialog();
 								saveDialog.PrinterSettings = auditViewer.PrintPreview.PreviewPane.PrinterSettings;
 
+								if (!string.IsNullOrEmpty(printerName))
+								{
+									saveDialog.PrinterSettings.PrinterName = printerName;
+								}
+
 								if (saveDialog.ShowDialog(printWindowOwner) == DialogResult.OK)
 								{
-									if (!string.IsNullOrEmpty(printerName))
-									{
-										saveDialog.PrinterSettings.PrinterName = printerName;
-									}
-
 									auditDocument.Print(saveDialog.PrinterSettings, auditViewer.PrintPreview.PreviewPane.PageSettings, true);
 								}
 							}
@@ -972,6 +972,7 @@ namespace LANVELIN.Unicode.EVVONEX
             document.Body.Children.Add(image);
             sizeBMP = image.CalcSize("Auto", "Auto");
             document.Body.Children.Remove(image);
+            image.Image.Dispose();
 
             returnValue = 1;
             return returnValue;
@@ -1098,8 +1099,8 @@ namespace LANVELIN.Unicode.EVVONEX
             float fillColor = array[4].ToFloat();
             bool repeatObject = paramArray[1].ToBool();
 
-            Unit x = new Unit(x1 - radius, document.DefaultUnit);
-            Unit y = new Unit(y1 - radius, document.DefaultUnit);
+            Unit x = new Unit(x1 - radius + document.PageLayout.PageSettings.LeftMargin.Value, document.DefaultUnit);
+            Unit y = new Unit(y1 - radius + topMargin, document.DefaultUnit);
             Unit height = new Unit(radius + radius, document.DefaultUnit);
             Unit width = new Unit(radius + radius, document.DefaultUnit);
 
@@ -1421,6 +1422,7 @@ namespace LANVELIN.Unicode.EVVONEX
 					exporter = new C1dExporter();
 					break;
 				default:
+					exporter = null;
 					break;
 			}
 
@@ -1595,7 +1597,7 @@ namespace LANVELIN.Unicode.EVVONEX
             }
             else if (penSize >= 1)
             {
-                penWidth = new Unit(penWidth.Value, UnitTypeEnum.Point);
+                penWidth = new Unit(penSize, UnitTypeEnum.Point);
             }
 
             StringArray array = new StringArray((string)paramArray[0], FM);
@@ -2720,7 +2722,7 @@ namespace LANVELIN.Unicode.EVVONEX
 			}
 			else if (newCols > oldCols)
 			{
-				for (int i = oldCols + 1; i <= newCols; i++)
+				for (int i = oldCols; i < newCols; i++)
 				{
 					addTable.Cells[0, i].Text = " ";
 				}
@@ -3349,11 +3351,13 @@ namespace LANVELIN.Unicode.EVVONEX
 					if (!blockRendering)
 					{
 						System.Drawing.RectangleF background = new System.Drawing.RectangleF(-textUnitLength, -textUnitLength, textUnitLength * 2.0f, textUnitLength * 2.0f);
-						graphics.FillRectangle(new SolidBrush(Color.Transparent), background);
+						graphics.FillRectangle(Brushes.Transparent, background);
 					}
 
 					graphics.RotateTransform(360.0f - angle, System.Drawing.Drawing2D.MatrixOrder.Append);
 					graphics.DrawString(textString, useFont, brush, 0, 0, format);
+					brush.Dispose();
+					if (fontArray != null) useFont.Dispose();
 
 					if (!blockRendering)
 					{
@@ -4022,7 +4026,7 @@ namespace LANVELIN.Unicode.EVVONEX
 			}
 			else
 			{
-				list.Append("{{");
+				list.Append("{");
 
 				if (style.TextAlignHorz == AlignHorzEnum.Center)
 				{

@@ -111,7 +111,7 @@ namespace LANVELIN.MultiValue
             if (result.Millisecond == 0)
                 return result;
 
-            return (result.Millisecond >= 500) ?
+            return (result.Millisecond >= 500 && result < DateTime.MaxValue.AddSeconds(-1)) ?
                     result.AddMilliseconds(1000 - result.Millisecond) :
                     result.AddMilliseconds(-result.Millisecond);
         }

@@ -62,7 +62,7 @@ namespace LANVELIN.Json
                     builder.Append(_bool ? "true" : "false");
                     break;
                 case NodeType.NumberNode:
-                    builder.Append(_num);
+                    builder.Append(_num.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 case NodeType.StringNode:
                     builder.Append('\"');
@@ -124,7 +124,8 @@ namespace LANVELIN.Json
                         if (dropNulls && pair.Value.IsNull) continue;
                         if (n++ > 0)
                             builder.Append(',');
-                        builder.Append("\"" + pair.Key + "\":");
+                        NewString(pair.Key).AddToJson(builder, options);
+                        builder.Append(':');
                         pair.Value.AddToJson(builder, options);
                     }
                     builder.Append('}');
@@ -167,7 +168,9 @@ namespace LANVELIN.Json
                         if ((options & JsonOptions.DropNulls) != 0 && pair.Value.IsNull) continue;
                         if (n++ > 0)
                             builder.Append(",\r\n");
-                        builder.Append(new string(' ', (level + 1) * tabSize) + "\"" + pair.Key + "\": ");
+                        builder.Append(new string(' ', (level + 1) * tabSize));
+                        NewString(pair.Key).AddToJson(builder, options);
+                        builder.Append(": ");
                         pair.Value.AddToPrettyJson(builder, options, tabSize, level + 1);
                     }
                     builder.Append( "\r\n" + new string(' ', level * tabSize) + "}");
@@ -325,8 +328,14 @@ namespace LANVELIN.Json
             _bool = other._bool;
             _num = other._num;
             _string = other._string;
-            _array = other._array;
-            _map = other._map;
+            _array = other._array == null ? null : NewArray()._array;
+            _map = other._map == null ? null : NewObject()._map;
+            if (other.IsArray)
+                foreach (var child in other._array)
+                    Add(NewCopy(child));
+            else if (other.IsObject)
+                foreach (var key in other._map.Keys)
+                    Set(key, NewCopy(other._map[key]));
         }
 
         public Node Find(string path, bool zeroBasedIndexing = true)
@@ -506,6 +515,13 @@ namespace LANVELIN.Json
 
         public static Node NewNull() => new Node();
 
+        static Node NewCopy(Node other)
+        {
+            var node = new Node();
+            node.CopyOf(other);
+            return node;
+        }
+
         public static Node NewBool(bool initialValue = false) => new Node() {Type = NodeType.BooleanNode, _bool = initialValue};
 
         public static Node NewNumber(decimal initialValue = 0.0M) => new Node() {Type = NodeType.NumberNode, _num = initialValue};
@@ -524,7 +540,7 @@ namespace LANVELIN.Json
             if (!string.IsNullOrEmpty(newValue))
                 if (numPattern.IsMatch(newValue))
                 {
-                    if (decimal.TryParse(newValue, out decimal n))
+                    if (decimal.TryParse(newValue, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal n))
                         return NewNumber(n);
                 }
                 else
@@ -548,7 +564,7 @@ namespace LANVELIN.Json
                     case 'n':
                         if (type.Length > 2 && (type[2] == 'l' || type[2] == 'L'))
                             break;  // this is a null/Null/NULL type, so fall thru to return node below
-                        if (decimal.TryParse(newValue, out decimal result))
+                        if (decimal.TryParse(newValue, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal result))
                             return NewNumber(result);
                         break;
                     case 'S':
@@ -615,6 +631,6 @@ namespace LANVELIN.Json
                     yield return translator.Invoke(node);
         }
 
-        static Regex numPattern = new Regex(@"(-|\+)?[0-9]+([.][0-9]+)?");
+        static Regex numPattern = new Regex(@"^(-|\+)?[0-9]+([.][0-9]+)?$");
     }  // of class Node
 }  // of namespace LANVELIN.Json

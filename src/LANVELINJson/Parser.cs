@@ -5,27 +5,30 @@ namespace LANVELIN.Json
 {
     public static class Parser
     {
-        static StringBuilder builder = new StringBuilder();
+        [ThreadStatic] static StringBuilder builder;
 
-        static char[] unicodeSeq = new char[4];
+        [ThreadStatic] static char[] unicodeSeq;
 
-        static Action currState;
+        [ThreadStatic] static Action currState;
 
-        static char ch;
+        [ThreadStatic] static char ch;
 
-        static bool parsingKey, parsingPair;
+        [ThreadStatic] static bool parsingKey, parsingPair;
 
-        static string pairKey;
+        [ThreadStatic] static string pairKey;
 
-        static Node rootNode = Node.NewArray();
+        [ThreadStatic] static Node rootNode;
 
         // this is how we'll keep track of the nodes
         // as we process new text
-        static Node workingNode;
+        [ThreadStatic] static Node workingNode;
 
 
         public static Node Parse(string json)
         {
+            builder = builder ?? new StringBuilder();
+            unicodeSeq = unicodeSeq ?? new char[4];
+            rootNode = rootNode ?? Node.NewArray();
             currState = DefaultState;
             ch = '\0';
             parsingPair = parsingKey = false;
@@ -103,7 +106,7 @@ namespace LANVELIN.Json
             }
             else if (ch == '}')
             {
-                if (parsingPair)
+                if (parsingPair && !parsingKey)
                     AddNode(Node.NewNull());    // NULL value
                 PreviousNode();
                 currState = CommaState;
@@ -280,7 +283,7 @@ namespace LANVELIN.Json
 
         static void MakeNumber()
         {
-            decimal.TryParse(builder.ToString(), out decimal number);
+            decimal.TryParse(builder.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out decimal number);
             AddNode(Node.NewNumber(number));
             builder.Clear();
             currState = CommaState;     // keep current character for this state!
@@ -430,7 +433,7 @@ namespace LANVELIN.Json
             }
         }
 
-        static string UnicodeSequenceToString() => new string((char)Convert.ToInt16(new string(unicodeSeq), 16), 1);
+        static string UnicodeSequenceToString() => new string((char)Convert.ToInt16(new string(unicodeSeq).Trim('\0'), 16), 1);
 
         static void AddNode(Node node)
         {

@@ -33,7 +33,7 @@ namespace LANVELIN
             Alignment   = values[9];
             Tooltip     = values[10];
             Format      = values[11];
-            Font        = values[13];
+            Font        = values[12];
         }
     }
 }

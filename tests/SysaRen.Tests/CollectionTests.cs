@@ -37,7 +37,7 @@ namespace SysaRen.Tests
         [Fact]
         public void ObjectArrayParsesReportRecords()
         {
-            string column = string.Join(VM.ToString(), "Name", "S", "120", "0", "1", "0", "1", "1", "20", "R", "tip", "", "", "Arial");
+            string column = string.Join(VM.ToString(), "Name", "S", "120", "0", "1", "0", "1", "1", "20", "R", "tip", "", "Arial");
             ObjectArray<ReportTableColumn> columns = new ObjectArray<ReportTableColumn>(column + FM + "Total", FM, VM);
             Assert.Equal(2, columns.Count);
             Assert.Equal(120, columns[0].Width);
@@ -65,6 +65,12 @@ namespace SysaRen.Tests
             Assert.Equal(FontStyle.Strikeout, new StringValue("8").ToEnum(FontStyle.Regular));
             Assert.Equal(FontStyle.Regular, new StringValue("nothing").ToEnum(FontStyle.Regular));
             Assert.Equal(2.5, new StringValue("2.5").ToDouble());
+            Assert.True(new StringValue("maybe").ToBool(true));
+            Assert.Equal(Color.Red, new StringValue("-1").ToColor(Color.Red));
+            Assert.Equal(7, new StringValue("x").ToInt(7));
+            Assert.Equal((short)7, new StringValue("x").ToShort(7));
+            Assert.Equal(7.5, new StringValue("x").ToDouble(7.5));
+            Assert.Equal(7.5f, new StringValue("x").ToFloat(7.5f));
             Assert.False(new StringValue("2.5").IsInteger());
         }
 

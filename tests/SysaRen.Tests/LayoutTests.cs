@@ -65,6 +65,8 @@ namespace SysaRen.Tests
             Assert.Equal("1", Get("TABLECELL", F(2, 0, 1)));
             Set("TABLECELL", F(1, 0, 1, "", "", 2));
             Assert.Equal("3", Get("TABLECELL", F(1, 0, 1)));
+            Set("TABLECELL", F(2, 0, 1, "", "", 3));
+            Assert.Equal("3", Get("TABLECELL", F(2, 0, 1)));
         }
 
         [Fact]
@@ -77,6 +79,8 @@ namespace SysaRen.Tests
             Assert.Equal(F(0, 5, 16711680), Get("LINESTYLE"));
             Set("LINESTYLE", F(5));
             Assert.Equal(F(5, 0, 0), Get("LINESTYLE"));
+            Set("LINESTYLE", F(0, "", 255), "2");
+            Assert.Equal(F(0, 40, 255), Get("LINESTYLE"));
             Set("FILLSTYLE", F(4, 255));
 
             string bmp = Path.Combine(Path.GetTempPath(), "evvonex-shape.bmp");
@@ -96,6 +100,7 @@ namespace SysaRen.Tests
             Assert.Equal(line.Y1.Value, line.Y2.Value);
             Assert.Equal(2.0, line.Y1.Value);
             Assert.Equal(3.0, repeated[1].Y.Value);
+            Assert.Equal(new[] { 3.0, 3.5 }, new[] { repeated[4].X.Value, repeated[4].Y.Value });
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -74,10 +75,10 @@ namespace SysaRen.Tests
             Assert.Equal("1", Get("CANCEL"));
         }
 
-        /// <summary>Runs a job and waits for what CUPS's PDF printer writes to ~/PDF; answers the new files once written.</summary>
-        private static string[] FilesPrintedBy(Action job)
+        /// <summary>Runs a job and waits for what CUPS's PDF printer writes to ~/PDF (~/PDF2 for PDF2); answers the new files once written.</summary>
+        private static string[] FilesPrintedBy(Action job, string printer = "PDF")
         {
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), printer);
             Directory.CreateDirectory(folder);
             string[] before = Directory.GetFiles(folder, "*.pdf"), printed;
             job();
@@ -122,10 +123,56 @@ namespace SysaRen.Tests
             Assert.Contains("/MediaBox [0 0 792 612]", File.ReadAllText(pdf));
         }
 
-        private static int ReportPages(int rows)
+        /// <summary>Answers the next dialog as its user would, once it is open; closes it if the controls are not found.</summary>
+        private static void Answer(Action<Form> user)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 250 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                timer.Stop();
+                try { user(dialog); } catch (InvalidOperationException) { dialog.Close(); }
+            };
+            timer.Start();
+        }
+
+        private static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+
+        [Fact]
+        public void PrintReportTableListDialogPrintsToThePrinterTheUserPicks()
+        {
+            Assert.Single(FilesPrintedBy(() =>
+            {
+                Answer(dialog =>
+                {
+                    Controls(dialog).OfType<ComboBox>().First().SelectedItem = "PDF2";
+                    Controls(dialog).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                });
+                Open();
+                Api.PrintReportTableList("Dialog", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "PDF"), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
+            }, "PDF2"));
+        }
+
+        [Fact]
+        public void PrintReportTableListSavesAnExportWithoutAPathUnderItsOwnType()
+        {
+            string path = TempFile("");
+            Answer(dialog =>
+            {
+                Controls(dialog).OfType<ComboBox>().First(c => c.Text == "").Text = path;
+                Controls(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+            });
+            Open();
+            Api.PrintReportTableList("Direct", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "", "RTF", ""), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
+
+            Assert.StartsWith("{\\rtf1", File.ReadAllText(path + ".rtf"));
+        }
+
+        private static int ReportPages(int rows, int groups = 1)
         {
             string pdf = TempFile(".pdf");
-            string options = F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "", "PDF", pdf);
+            string options = F("Audit", "Example Mx", 0, groups, 15790320, 0, "", "", "", 0, "", "", "", "PDF", pdf);
             string columns = F(V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Amount", "N", 100, 0, 1, 0, 0, 1, 0, "R"));
             string body = string.Join(FM.ToString(), Enumerable.Range(1, rows).Select(i => V("Row " + i, i * 10)));
             Open();
@@ -139,6 +186,7 @@ namespace SysaRen.Tests
             Assert.Equal(1, ReportPages(0));
             int few = ReportPages(10), many = ReportPages(200);
             Assert.Equal(1, few);
+            Assert.Equal(1, ReportPages(10, 0));
             Assert.True(many > 2);
         }
 

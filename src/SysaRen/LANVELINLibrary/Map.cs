@@ -251,7 +251,8 @@ namespace LANVELIN
         /// </summary>
         public bool Remove(KeyValuePair<string, TValue> item)
         {
-            return Remove(item.Key);
+            TValue value;
+            return TryGetValue(item.Key, out value) && EqualityComparer<TValue>.Default.Equals(value, item.Value) && Remove(item.Key);
         }
 
         /// <summary>

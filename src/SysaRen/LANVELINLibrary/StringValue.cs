@@ -64,6 +64,8 @@ namespace LANVELIN
                     var val = 0;
                     if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out val))
                         retval = val != 0;
+                    else
+                        retval = defaultReturnValue;
                 }
             }
 
@@ -92,7 +94,7 @@ namespace LANVELIN
             {
                 var val = 0;
 
-                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out val))
+                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out val) && val >= 0)
                 {
                     var r = val % 256;
                     var g = (val / 256) % 256;
@@ -110,7 +112,8 @@ namespace LANVELIN
 
             if (!string.IsNullOrEmpty(value))
             {
-                double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out retval);
+                if (!double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out retval))
+                    retval = defaultReturnValue;
             }
             return retval;
         }
@@ -146,7 +149,8 @@ namespace LANVELIN
 
             if (!string.IsNullOrEmpty(value))
             {
-                float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out retval);
+                if (!float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out retval))
+                    retval = defaultReturnValue;
             }
             return retval;
         }
@@ -158,7 +162,8 @@ namespace LANVELIN
 
             if (!string.IsNullOrEmpty(value))
             {
-                int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out retval);
+                if (!int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out retval))
+                    retval = defaultReturnValue;
             }
             return retval;
         }
@@ -170,7 +175,8 @@ namespace LANVELIN
 
             if (!string.IsNullOrEmpty(value))
             {
-                short.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out retval);
+                if (!short.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out retval))
+                    retval = defaultReturnValue;
             }
             return retval;
         }
