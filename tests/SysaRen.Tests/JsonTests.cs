@@ -64,7 +64,11 @@ namespace SysaRen.Tests
         [Fact]
         public void ParsesOnSeveralThreadsAtOnce()
         {
-            Parallel.For(0, 4000, i => Assert.Equal($"{{\"k\":[{i},\"s{i}\",{{\"n\":{i}}}]}}", Parser.Parse($"{{\"k\":[{i},\"s{i}\",{{\"n\":{i}}}]}}").ToJson()));
+            Parallel.For(0, 4000, i =>
+            {
+                string json = $"{{\"k\":[{i},\"s{i}\",{{\"n\":{i}}}]}}";
+                Assert.Equal(json, Parser.Parse(json).ToJson());
+            });
         }
 
         [Fact]

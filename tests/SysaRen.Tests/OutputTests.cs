@@ -112,14 +112,17 @@ namespace SysaRen.Tests
             viewer.Close();
         }
 
+        /// <summary>Opens the API and runs a one-column, one-row report to the given printer or export type (no save path).</summary>
+        private static void OneRowReport(string preview, string printer, string export = "")
+        {
+            Open();
+            Api.PrintReportTableList(preview, F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", printer, export), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
+        }
+
         [Fact]
         public void PrintReportTableListDirectPrintsToTheNamedPrinter()
         {
-            string pdf = Assert.Single(FilesPrintedBy(() =>
-            {
-                Open();
-                Api.PrintReportTableList("Direct", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "PDF"), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
-            }));
+            string pdf = Assert.Single(FilesPrintedBy(() => OneRowReport("Direct", "PDF")));
             Assert.Contains("/MediaBox [0 0 792 612]", File.ReadAllText(pdf));
         }
 
@@ -149,8 +152,7 @@ namespace SysaRen.Tests
                     Controls(dialog).OfType<ComboBox>().First().SelectedItem = "PDF2";
                     Controls(dialog).OfType<Button>().First(b => b.Text == "OK").PerformClick();
                 });
-                Open();
-                Api.PrintReportTableList("Dialog", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "PDF"), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
+                OneRowReport("Dialog", "PDF");
             }, "PDF2"));
         }
 
@@ -163,8 +165,7 @@ namespace SysaRen.Tests
                 Controls(dialog).OfType<ComboBox>().First(c => c.Text == "").Text = path;
                 Controls(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
             });
-            Open();
-            Api.PrintReportTableList("Direct", F("Audit", "Example Mx", 0, 1, 15790320, 0, "", "", "", 0, "", "", "", "RTF", ""), V("Name", "S", 200, 0, 1, 0, 0, 1, 0, "L"), V("Row", 1), "", "");
+            OneRowReport("Direct", "", "RTF");
 
             Assert.StartsWith("{\\rtf1", File.ReadAllText(path + ".rtf"));
         }
