@@ -821,7 +821,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_AddTable(StringArray paramArray)
 		{
-            int returnValue;
             StringArray columnFormats = new StringArray((string)paramArray[0], VM);
             StringArray tableHeaders = new StringArray((string)paramArray[1], VM);
             StringTable tableBody = new StringTable((string)paramArray[2], FM, VM, false);
@@ -919,8 +918,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 addTable = null;
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -928,7 +926,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_BMP(StringArray paramArray)
 		{
-            int returnValue;
             string fileName = (string)paramArray[0];
             StringArray origSize = new StringArray((string)paramArray[1], FM);
             bool directRendering = paramArray[2].ToBool();
@@ -957,8 +954,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 AddRepeatingRenderObject(x, y, image);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -966,16 +962,13 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_CalcBMP(StringArray paramArray)
 		{
-            int returnValue;
-
             RenderImage image = new RenderImage(Image.FromFile((string)paramArray[0]));
             document.Body.Children.Add(image);
             sizeBMP = image.CalcSize("Auto", "Auto");
             document.Body.Children.Remove(image);
             image.Image.Dispose();
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -983,7 +976,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_CalcMaxLen(StringArray paramArray)
 		{
-            int returnValue;
             string textString = (string)paramArray[0];
             double printAreaWidth = paramArray[1].ToDouble(document.CurrentPageArea.Bounds.Width);
 
@@ -992,8 +984,7 @@ namespace LANVELIN.Unicode.EVVONEX
             SizeF size = new SizeF(width, width);
             document.CreationGraphics.MeasureString(textString, document.Style.Font, size, new StringFormat(StringFormatFlags.NoWrap), out maxLen, out lines);
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -1001,8 +992,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_CalcTable(StringArray paramArray)
 		{
-            int returnValue;
-
             StringArray formatter = new StringArray((string)paramArray[0], FM);
             StringArray columnFormats = new StringArray((string)formatter[0], VM);
             StringTable tableBody = new StringTable(formatter, 1, -1, VM, false);
@@ -1020,8 +1009,7 @@ namespace LANVELIN.Unicode.EVVONEX
             sizeTable = table.CalcSize("Auto", "Auto");
             document.Body.Children.Remove(table);
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -1029,7 +1017,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_CalcText(StringArray paramArray)
 		{
-            int returnValue;
             string textString = paramArray[0].ToString().Replace(FM.ToString(), "\r\n");
 
             Unit x = new Unit(0, document.DefaultUnit);
@@ -1043,8 +1030,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 document.Body.Children.Remove(renderTextObject);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -1052,7 +1038,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_CalcTextRTF(StringArray paramArray)
 		{
-            int returnValue;
             RenderObject renderRTFObject = CreateRTFObject(document.Style, paramArray[0].ToString().Replace(FM.ToString(), "\r\n"));
 
             if (renderRTFObject != null)
@@ -1061,16 +1046,13 @@ namespace LANVELIN.Unicode.EVVONEX
                 sizeTextRTF = renderRTFObject.CalcSize("Auto", "Auto");
                 document.Body.Children.Remove(renderRTFObject);
             }
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         public int SetPrinter_Collate(StringArray paramArray)
 		{
-            int returnValue;
             printerSettings.Collate = paramArray[0].ToBool();
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -1078,10 +1060,8 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Copies(StringArray paramArray)
 		{
-            int returnValue;
             printerSettings.Copies = paramArray[0].ToShort();
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1090,7 +1070,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// <param name="paramArray">X and Y coordinates in inches.</param>
         public int SetPrinter_DrawCircle(StringArray paramArray)
 		{
-            int returnValue;
             StringArray array = new StringArray((string)paramArray[0], FM);
             double x1 = array[0].ToDouble();
             double y1 = array[1].ToDouble();
@@ -1106,8 +1085,7 @@ namespace LANVELIN.Unicode.EVVONEX
 
             DrawEllipse(x, y, width, height, outlineColor, fillColor, repeatObject);
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1115,10 +1093,8 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Duplex(StringArray paramArray)
 		{
-            int returnValue;
             SetDuplex(paramArray[0].ToInt());
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1126,7 +1102,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Ellipse(StringArray paramArray)
 		{
-            int returnValue;
             StringArray array = new StringArray((string)paramArray[0], FM);
             double x1 = array[0].ToDouble();
             double y1 = array[1].ToDouble();
@@ -1143,8 +1118,7 @@ namespace LANVELIN.Unicode.EVVONEX
 
             DrawEllipse(x, y, width, height, outlineColor, fillColor, repeatObject);
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1152,10 +1126,8 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_EnableRTF(StringArray paramArray)
 		{
-            int returnValue;
             enableRTF = paramArray[0].ToBool(true);
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1194,7 +1166,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// 7 - Crossed diagonal lines.</param>
         public int SetPrinter_FillStyle(StringArray paramArray)
 		{
-            int returnValue;
             StringArray array = new StringArray((string)paramArray[0], FM);
             int style = array[0].ToInt();
 
@@ -1225,8 +1196,7 @@ namespace LANVELIN.Unicode.EVVONEX
                     fillStyle = new SolidBrush(Color.Transparent);
                     break;
             }
-            returnValue = 1;
-            return returnValue;
+            return 1;
 		}
 
         /// <summary>
@@ -1234,10 +1204,8 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Focus(StringArray paramArray)
 		{
-            int returnValue;
             BringToFront(viewer);
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1245,11 +1213,9 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Font(StringArray paramArray)
 		{
-            int returnValue;
             StringArray arrFont = new StringArray((string)paramArray[0], FM);
             FontArrayToStyle(document.Style, arrFont, true);
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1257,7 +1223,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_FontHeadFoot(StringArray paramArray)
 		{
-            int returnValue;
             if (paramArray[0].HasValue())
             {
                 StringArray arrHeader = new StringArray((string)paramArray[0], FM);
@@ -1284,21 +1249,18 @@ namespace LANVELIN.Unicode.EVVONEX
 
             SetHeader();
             SetFooter();
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         public int SetPrinter_Header(StringArray paramArray)
 		{
-            int returnValue;
             cacheHeader = (string)paramArray[0];
             cacheHeaderColumnLengths = (string)paramArray[1];
             cacheHeaderColumn = (string)paramArray[2];
             cacheHeaderJustifications = (string)paramArray[3];
 
             SetHeader();
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1306,13 +1268,11 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Footer(StringArray paramArray)
 		{
-            int returnValue;
             cacheFooter = (string)paramArray[0];
             cacheFooterColumn = (string)paramArray[1];
 
             SetFooter();
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1320,15 +1280,13 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Indent(StringArray paramArray)
 		{
-            int returnValue;
             StringArray arrIndent = new StringArray((string)paramArray[0], FM);
             document.Style.Padding.Left = new Unit(arrIndent[0].ToDouble(), document.DefaultUnit);
             document.Style.Padding.Right = new Unit(arrIndent[1].ToDouble(), document.DefaultUnit);
             document.Style.TextIndent = new Unit(arrIndent[2].ToDouble(), document.DefaultUnit);
             document.Style.Padding.Top = new Unit(arrIndent[4].ToDouble(), document.DefaultUnit);
             document.Style.Padding.Bottom = new Unit(arrIndent[5].ToDouble(), document.DefaultUnit);
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1336,8 +1294,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Init(StringArray paramArray)
 		{
-			int returnValue = 0;
-
 			if (document != null && document.IsGenerating)
 			{
 				return 1;
@@ -1577,8 +1533,7 @@ namespace LANVELIN.Unicode.EVVONEX
 				return -9;
 			}
 
-			returnValue = 1;
-			return returnValue;
+			return 1;
 		}
 
         /// <summary>
@@ -1588,7 +1543,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// Style - 0-solid, 1-dash, 2-dot, 3-dash dot, 4-dash dot dot, 5-light gray.</param>
         public int SetPrinter_LineStyle(StringArray paramArray)
 		{
-            int returnValue;
             Unit penWidth = new Unit(5, UnitTypeEnum.Twip);
             int penSize = paramArray[1].ToInt();
             if (document.DefaultUnit == UnitTypeEnum.Twip)
@@ -1625,8 +1579,7 @@ namespace LANVELIN.Unicode.EVVONEX
                     break;
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1634,7 +1587,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Line(StringArray paramArray)
 		{
-            int returnValue;
             StringArray formatter = new StringArray((string)paramArray[0], FM);
             double x1 = formatter[0].ToDouble();
             double y1 = formatter[1].ToDouble();
@@ -1657,8 +1609,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 AddRepeatingRenderObject(X1, Y1, renderLine);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1666,8 +1617,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Margin(StringArray paramArray)
 		{
-            int returnValue;
-
             StringArray array = new StringArray((string)paramArray[0], FM);
             this.topMargin = array[1].ToDouble(0.5);
             this.bottomMargin = array[3].ToDouble(0.5);
@@ -1689,8 +1638,7 @@ namespace LANVELIN.Unicode.EVVONEX
 
             document.RenderBlock(empty.Clone());
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1698,8 +1646,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Orientation(StringArray paramArray)
 		{
-            int returnValue;
-
             LayoutChangeNoBreak layoutChange = new LayoutChangeNoBreak(document.PageLayout);
             layoutChange.PageLayout.PageSettings.Landscape = paramArray[0].ToBool();
 
@@ -1709,8 +1655,7 @@ namespace LANVELIN.Unicode.EVVONEX
 
             document.RenderBlock(empty.Clone());
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1718,14 +1663,12 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_PageBreak(StringArray paramArray)
 		{
-            int returnValue;
             RenderEmpty empty = new RenderEmpty();
             empty.BreakAfter = BreakEnum.Page;
             empty.Visibility = VisibilityEnum.Hidden;
 
             document.RenderBlock(empty.Clone());
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1733,11 +1676,9 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_PageSize(StringArray paramArray)
 		{
-            int returnValue;
             StringArray paperSize = new StringArray((string)paramArray[0], FM);
             SetPageSize(paperSize[0], paperSize[1], paperSize[2]);
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1746,14 +1687,12 @@ namespace LANVELIN.Unicode.EVVONEX
         /// <param name="paramArray">List of XY coordinates in inches with repeat as first parameter.</param>
         public int SetPrinter_Polygon(StringArray paramArray)
 		{
-            int returnValue;
             StringTable points = new StringTable((string)paramArray[0], FM, VM, false);
             bool repeatObject = paramArray[1].ToBool();
 
             DrawPoly(points, repeatObject, true);
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1762,20 +1701,16 @@ namespace LANVELIN.Unicode.EVVONEX
         /// <param name="paramArray">List of XY coordinates in inches with repeat as first parameter.</param>
         public int SetPrinter_Polyline(StringArray paramArray)
 		{
-            int returnValue;
             StringTable points = new StringTable((string)paramArray[0], FM, VM, false);
             bool repeatObject = paramArray[1].ToBool();
 
             DrawPoly(points, repeatObject, false);
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         public int SetPrinter_Pos(StringArray paramArray)
 		{
-            int returnValue;
-
             StringArray coordinate = new StringArray((string)paramArray[0], FM);
 
             double y = coordinate[1].ToDouble();
@@ -1787,15 +1722,9 @@ namespace LANVELIN.Unicode.EVVONEX
                 double advanceHeight = y - availableBlockFlowHeight;
                 Unit advanceUnit = new Unit(advanceHeight, document.DefaultUnit);
                 document.AdvanceBlockFlow(advanceUnit);
-
-                returnValue = 1;
-            }
-            else
-            {
-                returnValue = 1;
             }
 
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1803,7 +1732,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Rect(StringArray paramArray)
 		{
-            int returnValue;
             StringArray array = new StringArray((string)paramArray[0], FM);
             double x1 = array[0].ToDouble();
             double y1 = array[1].ToDouble();
@@ -1824,8 +1752,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 AddRepeatingRenderObject(x, y, renderRectangle);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         public int SetPrinter_StartTable(StringArray paramArray)
@@ -1881,8 +1808,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Term(StringArray paramArray)
 		{
-            int returnValue;
-
             if (document == null || !document.IsGenerating)
             {
                 return 1;
@@ -1953,8 +1878,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 exporter.Export(exportFileName);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1962,7 +1886,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_Text(StringArray paramArray)
 		{
-            int returnValue;
             string textString = paramArray[0].ToString().Replace(FM.ToString(), "\r\n");
             Unit x = new Unit(0, document.DefaultUnit);
             Unit y = new Unit(0, document.DefaultUnit);
@@ -1976,8 +1899,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 document.RenderBlock(renderTextObject);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -1985,7 +1907,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         private int SetPrinter_TextBox(StringArray paramArray)
 		{
-			int returnValue;
 			string textString = (string)paramArray[0];
 			StringArray arrBox = new StringArray((string)paramArray[1], FM);
 			double x1 = arrBox[0].ToDouble();
@@ -2051,8 +1972,7 @@ namespace LANVELIN.Unicode.EVVONEX
 				}
 			}
 
-			returnValue = 1;
-			return returnValue;
+			return 1;
 		}
 
         /// <summary>
@@ -2060,8 +1980,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_TextCol(StringArray paramArray)
 		{
-            int returnValue;
-
             if (headerColumnLengths.Count > 0 && paramArray[0].HasValue())
             {
                 StringTable columns = new StringTable((string)paramArray[0], FM, VM, false);
@@ -2087,8 +2005,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 document.RenderBlock(renderTable);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -2096,7 +2013,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         public int SetPrinter_TextRTF(StringArray paramArray)
 		{
-            int returnValue;
             RenderObject renderRTFObject = CreateRTFObject(document.Style, paramArray[0].ToString().Replace(FM.ToString(), "\r\n"));
 
             if (renderRTFObject != null)
@@ -2104,8 +2020,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 document.RenderBlock(renderRTFObject);
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
 
         /// <summary>
@@ -2113,7 +2028,6 @@ namespace LANVELIN.Unicode.EVVONEX
         /// </summary>
         private int SetPrinter_TextXY(StringArray paramArray)
 		{
-            int returnValue;
             string textString = (string)paramArray[0];
             StringArray coordinate = new StringArray((string)paramArray[1], FM);
             double x1 = coordinate[0].ToDouble();
@@ -2136,8 +2050,7 @@ namespace LANVELIN.Unicode.EVVONEX
                 }
             }
 
-            returnValue = 1;
-            return returnValue;
+            return 1;
         }
         #endregion
 
