@@ -360,8 +360,8 @@ namespace LANVELIN.Unicode.EVVONEX
             // Set option variables.
             StringArray optionsArray = new StringArray(options, FM);
 
-            string title2 = (string)optionsArray[0];
-			string addMx = (string)optionsArray[1];
+            string title = (string)optionsArray[0];
+			string subtitle = (string)optionsArray[1];
 
 			bool noPageBreaks = optionsArray[2].ToBool();
 			int maxGroups = optionsArray[3].ToInt();
@@ -420,48 +420,48 @@ namespace LANVELIN.Unicode.EVVONEX
 			{
 				try
 				{
-					C1PrintDocument auditDocument = new C1PrintDocument();
-					Viewer auditViewer = new Viewer();
+					C1PrintDocument reportDocument = new C1PrintDocument();
+					Viewer reportViewer = new Viewer();
 					LineDef thinBlackLine = new LineDef(new Unit(5, UnitTypeEnum.Twip), Color.Black);
 
-					auditDocument.DocumentInfo.Title = title2;
-					exportFileName = title2;
+					reportDocument.DocumentInfo.Title = title;
+					exportFileName = title;
 
-					auditDocument.Clear();
+					reportDocument.Clear();
 
-					auditDocument.Style.FontName = "Tahoma";
-					auditDocument.Style.FontSize = 10.0f;
-					auditDocument.Style.FontBold = false;
-					auditDocument.Style.FontItalic = false;
-					auditDocument.Style.FontUnderline = false;
-					auditDocument.Style.FontStrikeout = false;
-					auditDocument.Style.TextColor = Color.Black;
-					auditDocument.Style.TextAngle = 0;
-					auditDocument.Style.TextAlignHorz = AlignHorzEnum.Left;
-					auditDocument.Style.TextAlignVert = AlignVertEnum.Top;
+					reportDocument.Style.FontName = "Tahoma";
+					reportDocument.Style.FontSize = 10.0f;
+					reportDocument.Style.FontBold = false;
+					reportDocument.Style.FontItalic = false;
+					reportDocument.Style.FontUnderline = false;
+					reportDocument.Style.FontStrikeout = false;
+					reportDocument.Style.TextColor = Color.Black;
+					reportDocument.Style.TextAngle = 0;
+					reportDocument.Style.TextAlignHorz = AlignHorzEnum.Left;
+					reportDocument.Style.TextAlignVert = AlignVertEnum.Top;
 
 					Unit tempMargin = new Unit(0.25, UnitTypeEnum.Inch);
-					auditDocument.PageLayout.PageSettings.LeftMargin = tempMargin;
-					auditDocument.PageLayout.PageSettings.TopMargin = tempMargin;
-					auditDocument.PageLayout.PageSettings.RightMargin = tempMargin;
-					auditDocument.PageLayout.PageSettings.BottomMargin = tempMargin;
-					auditDocument.PageLayout.PageSettings.PaperKind = Printing.PaperKind.Letter;
-					auditDocument.PageLayout.PageSettings.Landscape = true;
+					reportDocument.PageLayout.PageSettings.LeftMargin = tempMargin;
+					reportDocument.PageLayout.PageSettings.TopMargin = tempMargin;
+					reportDocument.PageLayout.PageSettings.RightMargin = tempMargin;
+					reportDocument.PageLayout.PageSettings.BottomMargin = tempMargin;
+					reportDocument.PageLayout.PageSettings.PaperKind = Printing.PaperKind.Letter;
+					reportDocument.PageLayout.PageSettings.Landscape = true;
 
-					auditDocument.DefaultUnit = UnitTypeEnum.Inch;
+					reportDocument.DefaultUnit = UnitTypeEnum.Inch;
 
 					if (previewOption == PreviewOptions.Show)
 					{
-						auditViewer.Text = title2;
-						auditViewer.NavPaneVisible = false;
-						auditViewer.PrintPreview.PreviewPane.ZoomMode = ZoomModeEnum.PageWidth;
-						auditViewer.WindowState = FormWindowState.Maximized;
-						auditViewer.Show();
-						BringToFront(auditViewer);
+						reportViewer.Text = title;
+						reportViewer.NavPaneVisible = false;
+						reportViewer.PrintPreview.PreviewPane.ZoomMode = ZoomModeEnum.PageWidth;
+						reportViewer.WindowState = FormWindowState.Maximized;
+						reportViewer.Show();
+						BringToFront(reportViewer);
 					}
 
 					RenderArea header = new RenderArea();
-					header.Style.AssignNonInheritedFrom(auditDocument.Style);
+					header.Style.AssignNonInheritedFrom(reportDocument.Style);
 					if (fontName.Length > 0)
 					{
 						header.Style.FontName = fontName;
@@ -472,7 +472,7 @@ namespace LANVELIN.Unicode.EVVONEX
 					}
 					header.Style.FontSize = 8.0f;
 
-					RenderText titleText = new RenderText(title2);
+					RenderText titleText = new RenderText(title);
 					titleText.Style.AssignNonInheritedFrom(header.Style);
 					titleText.Style.FontSize = 12.0f;
 					titleText.Style.FontBold = true;
@@ -482,14 +482,14 @@ namespace LANVELIN.Unicode.EVVONEX
 					RenderTable companyInfo = new RenderTable();
 					companyInfo.Style.AssignNonInheritedFrom(header.Style);
 					companyInfo.Cells[0, 0].Text = "Example Legal Group";
-					companyInfo.Cells[0, 1].Text = addMx;
+					companyInfo.Cells[0, 1].Text = subtitle;
 					companyInfo.Cells[0, 2].Text = " ";
 					companyInfo.Cells[0, 1].Style.TextAlignHorz = AlignHorzEnum.Center;
 					companyInfo.Cells[0, 2].Style.TextAlignHorz = AlignHorzEnum.Right;
 					companyInfo.Style.Padding.Bottom = new Unit(0.05, UnitTypeEnum.Inch);
 					header.Children.Add(companyInfo);
 
-					auditDocument.PageLayout.PageHeader = header;
+					reportDocument.PageLayout.PageHeader = header;
 
 					RenderArea footer = new RenderArea();
 					footer.Style.AssignNonInheritedFrom(header.Style);
@@ -503,7 +503,7 @@ namespace LANVELIN.Unicode.EVVONEX
 					pageInfo.Style.Padding.Top = new Unit(0.05, UnitTypeEnum.Inch);
 					footer.Children.Add(pageInfo);
 
-					auditDocument.PageLayout.PageFooter = footer;
+					reportDocument.PageLayout.PageFooter = footer;
 
 					RenderTable mainTable = new RenderTable();
 					if (fontNameBody.Length > 0)
@@ -514,7 +514,7 @@ namespace LANVELIN.Unicode.EVVONEX
 					{
 						mainTable.Style.FontName = "Arial Narrow";
 					}
-					auditDocument.Body.Children.Add(mainTable);
+					reportDocument.Body.Children.Add(mainTable);
 
 					ObjectArray<ReportTableColumn> colArray = new ObjectArray<ReportTableColumn>(columns, FM, VM);
                     StringTable strTable = new StringTable(body, FM, VM, false);
@@ -539,15 +539,15 @@ namespace LANVELIN.Unicode.EVVONEX
 
 					if (useCustomPaperSettings)
 					{
-						auditDocument.PageLayout.PageSettings.PaperKind = paperKind;
-						auditDocument.PageLayout.PageSettings.Landscape = paperLandscape;
+						reportDocument.PageLayout.PageSettings.PaperKind = paperKind;
+						reportDocument.PageLayout.PageSettings.Landscape = paperLandscape;
 					}
 					else if (totalWidth > 768)
                     {
-                        auditDocument.PageLayout.PageSettings.Landscape = true;
+                        reportDocument.PageLayout.PageSettings.Landscape = true;
                         if (totalWidth > 1008)
                         {
-                            auditDocument.PageLayout.PageSettings.PaperKind = Printing.PaperKind.Legal;
+                            reportDocument.PageLayout.PageSettings.PaperKind = Printing.PaperKind.Legal;
                         }
                     }
 
@@ -624,13 +624,13 @@ namespace LANVELIN.Unicode.EVVONEX
 					footerGroup.Style.GridLines.Top = thinBlackLine;
 					footerGroup.Style.GridLines.Bottom = thinBlackLine;
 
-					auditDocument.Generate();
+					reportDocument.Generate();
 
-					auditViewer.Document = auditDocument;
+					reportViewer.Document = reportDocument;
 
 					if (exporter != null)
 					{
-						exporter.Document = auditDocument;
+						exporter.Document = reportDocument;
 						exporter.ShowOptions = false;
 
 						if (string.IsNullOrEmpty(savePath))
@@ -656,30 +656,30 @@ namespace LANVELIN.Unicode.EVVONEX
 						{
 							if (previewOption == PreviewOptions.Dialog)
 							{
-								System.Windows.Forms.PrintDialog saveDialog = new System.Windows.Forms.PrintDialog();
-								saveDialog.PrinterSettings = auditViewer.PrintPreview.PreviewPane.PrinterSettings;
+								System.Windows.Forms.PrintDialog printDialog = new System.Windows.Forms.PrintDialog();
+								printDialog.PrinterSettings = reportViewer.PrintPreview.PreviewPane.PrinterSettings;
 
 								if (!string.IsNullOrEmpty(printerName))
 								{
-									saveDialog.PrinterSettings.PrinterName = printerName;
+									printDialog.PrinterSettings.PrinterName = printerName;
 								}
 
-								if (saveDialog.ShowDialog(printWindowOwner) == DialogResult.OK)
+								if (printDialog.ShowDialog(printWindowOwner) == DialogResult.OK)
 								{
-									auditDocument.Print(saveDialog.PrinterSettings, auditViewer.PrintPreview.PreviewPane.PageSettings, true);
+									reportDocument.Print(printDialog.PrinterSettings, reportViewer.PrintPreview.PreviewPane.PageSettings, true);
 								}
 							}
 							else
 							{
-								System.Windows.Forms.PrintDialog saveDialog = new System.Windows.Forms.PrintDialog();
-								saveDialog.PrinterSettings = auditViewer.PrintPreview.PreviewPane.PrinterSettings;
+								System.Windows.Forms.PrintDialog printDialog = new System.Windows.Forms.PrintDialog();
+								printDialog.PrinterSettings = reportViewer.PrintPreview.PreviewPane.PrinterSettings;
 
 								if (!string.IsNullOrEmpty(printerName))
 								{
-									saveDialog.PrinterSettings.PrinterName = printerName;
+									printDialog.PrinterSettings.PrinterName = printerName;
 								}
 
-								auditDocument.Print(saveDialog.PrinterSettings, auditViewer.PrintPreview.PreviewPane.PageSettings, true);
+								reportDocument.Print(printDialog.PrinterSettings, reportViewer.PrintPreview.PreviewPane.PageSettings, true);
 
 							}
 						}
@@ -804,12 +804,12 @@ namespace LANVELIN.Unicode.EVVONEX
 
 			if (!preview)
 			{
-				System.Windows.Forms.PrintDialog saveDialog = new System.Windows.Forms.PrintDialog();
-				saveDialog.PrinterSettings = viewer.PrintPreview.PreviewPane.PrinterSettings;
+				System.Windows.Forms.PrintDialog printDialog = new System.Windows.Forms.PrintDialog();
+				printDialog.PrinterSettings = viewer.PrintPreview.PreviewPane.PrinterSettings;
 
-				if (saveDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				if (printDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
-					document.Print(saveDialog.PrinterSettings, viewer.PrintPreview.PreviewPane.PageSettings, true);
+					document.Print(printDialog.PrinterSettings, viewer.PrintPreview.PreviewPane.PageSettings, true);
 				}
 			}
 		}
@@ -3497,9 +3497,9 @@ namespace LANVELIN.Unicode.EVVONEX
 			int totalCols = columnFormats.Count;
 			for (int i = 0; i < totalCols; i++)
 			{
-				bool validTweip = false;
+				bool validTwip = false;
 				string columnParams = (string)columnFormats[i];
-				while (columnParams.Length > 0 && !validTweip)
+				while (columnParams.Length > 0 && !validTwip)
 				{
 					switch (columnParams[0])
 					{
@@ -3536,7 +3536,7 @@ namespace LANVELIN.Unicode.EVVONEX
 							columnParams = columnParams.Remove(0, 1);
 							break;
 						default:
-							validTweip = true;
+							validTwip = true;
 							break;
 					}
 				}
