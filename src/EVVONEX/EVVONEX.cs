@@ -815,7 +815,7 @@ namespace LANVELIN.Unicode.EVVONEX
 		}
         #endregion
 
-        #region --- AddTable() ---
+        #region --- SetPrinter() Functions ---
         /// <summary>
         /// Puts a formatted table in the document.
         /// </summary>
@@ -1310,14 +1310,14 @@ namespace LANVELIN.Unicode.EVVONEX
 			StringArray pageArray = new StringArray((string)paramArray[2], FM);
 			StringArray pageLayout = new StringArray((string)paramArray[3], FM);
 			StringArray windowArray = new StringArray((string)paramArray[4], FM);
-			string aux1 = (string)paramArray[5];
+			string printerName = (string)paramArray[5];
 
 			printManager = new C1PrintManager();
 			document = new C1PrintDocument();
 			printerSettings = new Printing.PrinterSettings();
 			viewer = new Viewer();
 
-			printerSettings.PrinterName = aux1;
+			printerSettings.PrinterName = printerName;
 
 			document.DocumentInfo.Title = docArray[0].ToString("Printing");
 
@@ -2553,7 +2553,6 @@ namespace LANVELIN.Unicode.EVVONEX
         #endregion
 
         #region --- SetTableCell() ---
-        #region BASE DEPENDENCIES
         public int SetTableCell_Indent(int row1, int col1, int row2, int col2, StringValue value)
 		{
 			Unit indent = value.IsDouble() ? new Unit(value.ToDouble(), UnitTypeEnum.Twip) : new Unit(value.ToString());
@@ -3219,8 +3218,6 @@ namespace LANVELIN.Unicode.EVVONEX
 		}
 		#endregion
 
-		#endregion
-
 		#region --- Helper Methods ---
 
 		private void AddRepeatingRenderObject(Unit X, Unit Y, RenderObject renderObj)
@@ -3282,7 +3279,7 @@ namespace LANVELIN.Unicode.EVVONEX
 					{
 						float textHeight = MapGraphicsToDocument(size.Height, graphics.PageUnit, document.DefaultUnit);
 						document.Body.Children.Add(renderGraphics);
-						SizeD output = ((RenderObject)renderGraphics).CalcSize("auto", "auto");
+						SizeD output = renderGraphics.CalcSize("auto", "auto");
 						document.Body.Children.Remove(renderGraphics);
 						float renderingHeight = (float)output.Height;
 						Unit extraHeight = new Unit(textHeight - renderingHeight, document.DefaultUnit);
@@ -3303,22 +3300,22 @@ namespace LANVELIN.Unicode.EVVONEX
 			switch (graphicsUnit)
 			{
 				case GraphicsUnit.Display:
-					docValue = document.ConvertUnit(new Unit((double)value * 3.0, UnitTypeEnum.Display), documentUnit);
+					docValue = document.ConvertUnit(new Unit(value * 3.0, UnitTypeEnum.Display), documentUnit);
 					break;
 				case GraphicsUnit.Document:
-					docValue = document.ConvertUnit(new Unit((double)value, UnitTypeEnum.Display), documentUnit);
+					docValue = document.ConvertUnit(new Unit(value, UnitTypeEnum.Display), documentUnit);
 					break;
 				case GraphicsUnit.Inch:
-					docValue = document.ConvertUnit(new Unit((double)value, UnitTypeEnum.Inch), documentUnit);
+					docValue = document.ConvertUnit(new Unit(value, UnitTypeEnum.Inch), documentUnit);
 					break;
 				case GraphicsUnit.Millimeter:
-					docValue = document.ConvertUnit(new Unit((double)value, UnitTypeEnum.Mm), documentUnit);
+					docValue = document.ConvertUnit(new Unit(value, UnitTypeEnum.Mm), documentUnit);
 					break;
 				case GraphicsUnit.Pixel:
-					docValue = document.ConvertUnit(new Unit((double)value, UnitTypeEnum.Pixel), documentUnit);
+					docValue = document.ConvertUnit(new Unit(value, UnitTypeEnum.Pixel), documentUnit);
 					break;
 				case GraphicsUnit.Point:
-					docValue = document.ConvertUnit(new Unit((double)value, UnitTypeEnum.Point), documentUnit);
+					docValue = document.ConvertUnit(new Unit(value, UnitTypeEnum.Point), documentUnit);
 					break;
 			}
 
@@ -3554,15 +3551,15 @@ namespace LANVELIN.Unicode.EVVONEX
 			{
 				for (int tableCol = 0; tableCol < totalCols; tableCol++)
 				{
-					StringValue temp = tableBody[tableCol, tableRow];
+					StringValue cellValue = tableBody[tableCol, tableRow];
 
 					if (enableRTF)
 					{
-						table.Cells[tableRow + rowOffset, tableCol].RenderObject = CreateRTFObject(table.Cols[tableCol].Style, (string)temp);
+						table.Cells[tableRow + rowOffset, tableCol].RenderObject = CreateRTFObject(table.Cols[tableCol].Style, (string)cellValue);
 					}
 					else
 					{
-						table.Cells[tableRow + rowOffset, tableCol].Text = temp.ToString(" ");
+						table.Cells[tableRow + rowOffset, tableCol].Text = cellValue.ToString(" ");
 					}
 				}
 			}
@@ -3721,7 +3718,7 @@ namespace LANVELIN.Unicode.EVVONEX
 
 		private string ProcessHeaderString(string headerString)
 		{
-			return headerString.ToString()
+			return headerString
 					.Replace("'X'", FM.ToString())
 					.Replace("'F'", document.DocumentInfo.Title)
 					.Replace("'D'", string.Format("{0:MM/dd/yyyy}", DateTime.Now))
@@ -3828,27 +3825,27 @@ namespace LANVELIN.Unicode.EVVONEX
 					}
 				}
 
-				RenderArea headerDocument = new RenderArea();
-				headerDocument.Style.AssignNonInheritedFrom(document.Style);
+				RenderArea headerArea = new RenderArea();
+				headerArea.Style.AssignNonInheritedFrom(document.Style);
 				if(headerFont != null)
 				{
-					headerDocument.Style.Font = headerFont;
+					headerArea.Style.Font = headerFont;
 				}
 				if(headerColor != Color.Transparent)
 				{
-					headerDocument.Style.TextColor = headerColor;
+					headerArea.Style.TextColor = headerColor;
 				}
 
 				if(allowHeaders)
 				{
-					headerHeight += AddHeaders(headerDocument, header);
+					headerHeight += AddHeaders(headerArea, header);
 				}
 				if(allowFinalColumn)
 				{
-					headerHeight += AddHeaderColumns(headerDocument, column);
+					headerHeight += AddHeaderColumns(headerArea, column);
 				}
 
-				document.PageLayout.PageHeader = headerDocument;
+				document.PageLayout.PageHeader = headerArea;
 				document.PageLayout.PageSettings.TopMargin = new Unit(topMargin - headerHeight, document.DefaultUnit);
 				reflowNeeded = true;
 			}
@@ -3870,35 +3867,35 @@ namespace LANVELIN.Unicode.EVVONEX
 
 				footerHeight = 0;
 
-				RenderArea footerDocument = new RenderArea();
-				footerDocument.Style.AssignNonInheritedFrom(document.Style);
+				RenderArea footerArea = new RenderArea();
+				footerArea.Style.AssignNonInheritedFrom(document.Style);
 				if(footerFont != null)
 				{
-					footerDocument.Style.Font = footerFont;
+					footerArea.Style.Font = footerFont;
 				}
 				else if(headerFont != null)
 				{
-					footerDocument.Style.Font = headerFont;
+					footerArea.Style.Font = headerFont;
 				}
 				if(footerColor != Color.Transparent)
 				{
-					footerDocument.Style.TextColor = footerColor;
+					footerArea.Style.TextColor = footerColor;
 				}
 				else if(headerColor != Color.Transparent)
 				{
-					footerDocument.Style.TextColor = headerColor;
+					footerArea.Style.TextColor = headerColor;
 				}
 
 				if (allowColumns)
 				{
-					footerHeight += AddHeaderColumns(footerDocument, column);
+					footerHeight += AddHeaderColumns(footerArea, column);
 				}
 				if (allowHeaders)
 				{
-					footerHeight += AddHeaders(footerDocument, header);
+					footerHeight += AddHeaders(footerArea, header);
 				}
 
-				document.PageLayout.PageFooter = footerDocument;
+				document.PageLayout.PageFooter = footerArea;
 				document.PageLayout.PageSettings.BottomMargin = new Unit(bottomMargin - footerHeight, document.DefaultUnit);
 				reflowNeeded = true;
 			}
