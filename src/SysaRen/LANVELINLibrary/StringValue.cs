@@ -79,7 +79,7 @@ namespace LANVELIN
 
             if (!string.IsNullOrEmpty(value))
             {
-                retval = (char)value[0];
+                retval = value[0];
             }
 
             return retval;
